@@ -1,0 +1,12 @@
+using WebModels;
+
+namespace Shared.Pages.ForMe.AutoParser
+{
+    public class AutoParserModel
+    {
+        public AutoParserModel()
+        {
+
+        }
+    }
+}

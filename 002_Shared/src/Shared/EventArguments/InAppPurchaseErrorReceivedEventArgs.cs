@@ -1,0 +1,11 @@
+namespace Shared.EventArguments;
+
+public class InAppPurchaseErrorReceivedEventArgs
+{
+    public string Error { get; }
+
+    public InAppPurchaseErrorReceivedEventArgs(string error)
+    {
+        Error = error;
+    }
+}

@@ -1,0 +1,12 @@
+using Shared.Controls;
+
+namespace Shared.EventArguments;
+public class TouchMovedEventArgs
+{
+    public TouchMovedEventArgs(Cord cord)
+    {
+        Cord = cord;
+    }
+
+    public Cord Cord { get; }
+}

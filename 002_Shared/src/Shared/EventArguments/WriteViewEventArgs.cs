@@ -1,0 +1,10 @@
+namespace Shared.EventArguments;
+public class WriteViewIncorrectStrokeEventArgs
+{
+    public WriteViewIncorrectStrokeEventArgs(string errorMessage)
+    {
+        ErrorMessage = errorMessage;
+    }
+
+    public string ErrorMessage { get; }
+}

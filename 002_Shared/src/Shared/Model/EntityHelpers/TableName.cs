@@ -1,0 +1,5 @@
+namespace Shared.Model;
+public class TableName
+{
+    public string Name { get; set; }
+}

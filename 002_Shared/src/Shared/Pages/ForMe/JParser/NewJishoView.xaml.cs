@@ -1,0 +1,13 @@
+using Shared.Pages.ForMe.Scenario;
+using Shared.Pages.ForMe.Scenario.ScenarioViewerLibrary;
+
+namespace Shared.Pages.ForMe.JParser;
+
+public partial class NewJishoView : ContentPage
+{
+    public NewJishoView(JParserViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = new NewJishoViewModel(this.Navigation, viewModel);
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Microsoft.Maui.Controls;
+using Shared.Model.Tango;
+using static Shared.Pages.Admin.ProgsPageViewModel;
+using Shared.Model.SqlEntities;
+using Shared.Spotlights;
+using static Shared.Pages.Menus.HomePageViewModel;
+using Shared.Services;
+using Shared.UIClasses.Animations;
+
+namespace Shared.Pages.Quizzes;
+public partial class QuizPage : ContentPage
+{
+
+    public QuizPage(G g)
+	{
+		InitializeComponent();
+
+		// Remove the Navigation bar, or the containing page will be wrong in size
+		NavigationPage.SetHasNavigationBar(this, false);
+		BindingContext = new QuizPageViewModel(Navigation, g);
+	}
+
+    public QuizPage(List<Prog> reviewProgs, bool reviewAllMode)
+    {
+        InitializeComponent();
+
+        // Remove the Navigation bar, or the containing page will be wrong in size
+        NavigationPage.SetHasNavigationBar(this, false);
+        BindingContext = new QuizPageViewModel(Navigation, reviewProgs, reviewAllMode);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Controls
+{
+    public enum PointType
+    {
+        Start,
+        Mid,
+        End
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Helpers
+{
+    public enum CordType
+    {
+        Start,
+        End,
+        Mid
+    }
+}

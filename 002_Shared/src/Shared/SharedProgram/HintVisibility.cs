@@ -1,0 +1,10 @@
+namespace Shared
+{
+    public enum HintVisibility
+    {
+        Show,
+        Partial,
+        AlmostHidden,
+        Hidden,
+    }
+}

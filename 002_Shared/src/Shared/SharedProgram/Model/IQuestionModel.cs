@@ -1,0 +1,7 @@
+namespace Shared.Model
+{
+    public interface IQuestionModel
+    {
+        QuizMode QuizMode { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Model
+{
+    public interface ISqlEntity
+    {
+        int id { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared
+{
+    public enum MonetizationStrat
+    {
+        None,
+        Paywall,
+        Ads,
+    }
+}

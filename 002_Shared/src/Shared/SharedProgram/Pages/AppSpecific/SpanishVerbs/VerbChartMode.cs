@@ -1,0 +1,8 @@
+namespace Shared.Pages.AppSpecific.SpanishVerbs
+{
+    public enum VerbChartMode
+    {
+        Blank,
+        SingleVerb_Indicative
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Shared.PlatformSpecificInterfaces
+{
+    public interface IRateMeWrapper
+    {
+        Task Show();
+    }
+}

@@ -1,0 +1,13 @@
+namespace Shared
+{
+    public enum SqliteColumnType
+    {
+        INTEGER,
+        FLOAT,
+        UINT,
+        TEXT,
+        BLOB,
+        REAL,
+        NUMERIC
+    }
+}
