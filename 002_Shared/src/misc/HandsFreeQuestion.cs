@@ -12,16 +12,6 @@ using GalaSoft.MvvmLight.Command;
 
 namespace Shared.Controls
 {
-    public enum HandsFreeQuestionStatus
-    {
-        DidntHear,
-        GotWrong,
-        ThirtyMin,
-        TwelveHour,
-        Infinity,
-        NA
-    }
-
     public class HandsFreeQuestionViewModel : ViewModel
     {
         public event EventHandler<EventArgs> AudioFinishedPlaying;

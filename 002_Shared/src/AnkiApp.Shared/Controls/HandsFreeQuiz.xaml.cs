@@ -11,7 +11,6 @@ using Microsoft.Maui.Graphics.Text;
 using Shared.Model;
 using Shared.Model.SqlEntities;
 using Shared.Server;
-using UtilityStuff;
 
 namespace Shared.Controls
 {

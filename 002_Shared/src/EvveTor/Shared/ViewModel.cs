@@ -79,11 +79,11 @@ namespace Shared
                     bool isEditable = false;
                     if (IsTablet)
                     {
-                        await Navigation.PushAsync(new Pages.AppSpecific.Kanji.KanjiTabletGridPage(Navigation, isEditable), false).ConfigureAwait(false);
+                        await Navigation.PushAsync(new Pages.AppSpecific.Kanji.KanjiTabletGridPage(Navigation, isEditable, false), false).ConfigureAwait(false);
                     } 
                     else
                     {
-                        await Navigation.PushAsync(new Pages.AppSpecific.Kanji.KanjiGridPage(Navigation, isEditable), false).ConfigureAwait(false);
+                        await Navigation.PushAsync(new Pages.AppSpecific.Kanji.KanjiGridPage(Navigation, isEditable, false, null), false).ConfigureAwait(false);
                     }
                 });
             }
@@ -213,7 +213,7 @@ namespace Shared
         {
         }
 
-        public async Task ShowAd(string fromDescription, bool forcePurchScreen)
+        public async Task ShowAd(string fromDescription, bool forcePurchScreen = false)
         {           
             Random random = new Random();
             int numberOfOptions = 2;

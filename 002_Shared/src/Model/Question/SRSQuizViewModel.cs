@@ -6,7 +6,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Shared.Helpers;
-using Global;
+using static Shared.Global;
 
 #endregion using
 namespace Shared.Pages.Quizzes.QuizViews

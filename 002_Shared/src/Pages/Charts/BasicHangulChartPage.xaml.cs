@@ -1,8 +1,4 @@
 using Microsoft.Maui.Controls;
-using Shared.Pages.JishoPages;
-using Shared.ViewModels;
-using SharedClasses.Constants;
-using zJishoData.Models.BasicDataFileItems;
 
 namespace Shared.Pages.Charts;
 

@@ -97,7 +97,8 @@ public partial class SegmentedControl : ContentView
     }
     private void DrawTapButton(int index, string text, bool white, bool visible)
     {
-        Button newButton = new()
+        Button newButton = null;
+        newButton = new()
         {
             Text = text,
             FontSize = 14,

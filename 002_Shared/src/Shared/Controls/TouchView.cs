@@ -1,5 +1,6 @@
 using Microsoft.Maui.Controls;
 using Shared.Pages.AppSpecific.Kanji;
+using Shared.Helpers;
 
 namespace Shared.Controls
 {

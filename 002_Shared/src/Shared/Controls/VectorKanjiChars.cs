@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Maui.Dispatching;
 
+using Shared.Helpers;
 using Shared.Server;
 using SharedClasses;
 
@@ -109,50 +110,6 @@ namespace Shared.Controls
                     strokes.Add(new Stroke(startCordsStrings[i], midCordsStrings[i], endCordsStrings[i]));
                 }
             }
-        }
-    }
-
-    public class Cord
-    {
-        public int x;
-        public int y;
-        public double xDouble;
-        public double yDouble;
-        public string direction;
-        public Cord(string cordString)
-        {
-            int directionIndex = cordString.IndexOf("(");
-            if(directionIndex > -1)
-            {
-                cordString = cordString.Replace("(", "").Replace(")", "");
-                direction = cordString[directionIndex].ToString();
-                cordString = cordString.Substring(0, cordString.Length - 1);
-            }
-            var parts = cordString.Split(new char[] { ',' });
-            x = int.Parse(parts[0]);
-            y = int.Parse(parts[1]);
-        }
-
-        public Cord(double x, double y)
-        {
-            this.x = (int)x;
-            this.y = (int)y;
-            xDouble = x;
-            yDouble = y;
-        }
-
-    }
-
-    public class Stroke
-    {
-        public Cord StartCord;
-        public List<Cord> MidCords;
-        public Cord EndCord;
-
-        public Stroke(string startCordString, string midCordsString, string endCordString)
-        {
-            StartCord = new Cord(startCordString);
-            EndCord = new Cord(endCordString);
         }
     }
 }

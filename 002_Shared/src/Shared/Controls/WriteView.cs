@@ -5,6 +5,9 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Shared;
 using Shared.EventArguments;
+using Shared.Helpers;
+using Line = Shared.Helpers.Rel;
+using Point = Shared.Helpers.Point;
 
 namespace Shared.Controls
 {
@@ -349,110 +352,6 @@ namespace Shared.Controls
         }
 
 
-
-    }
-
-    public class Line
-    {
-        public Point StartPoint;
-        public Point EndPoint;
-        public List<Point> midPoints = new List<Point>();
-        public Line(string lineString)
-        {
-            lineString.Split(";").ToList().ForEach(o =>
-            {
-                if (o.StartsWith("S"))
-                {
-                    this.StartPoint = new Point(o);
-                }
-                else if (o.StartsWith("A"))
-                {
-                    this.midPoints.Add(new Point(o));
-                }
-                else if (o.StartsWith("E"))
-                {
-                    this.EndPoint = new Point(o);
-                }
-            });
-        }
-    }
-
-    public class Point
-    {
-        public string Title;
-        public Cord Cord;
-        public List<string> Reqs = new List<string>();
-        public string ArchDirection;
-        public Point(string pointString)
-        {
-            List<string> lineStrings = pointString.Split(",").ToList();
-            this.Title = lineStrings[0];
-            if (Title.Substring(0,1) == "A")
-            {
-                ArchDirection = Title.Substring(Title.Count() - 1, 1);
-            }
-            if (lineStrings.Count > 1)
-            {
-                //break off the title and set the rest as Reqs (the requirements analyzed elsewhere)
-                Reqs = lineStrings.GetRange(1, lineStrings.Count - 1);
-            }
-        }
-
-        public string PointType
-        {
-            get 
-            {
-                if(Title.StartsWith("S") || Title.StartsWith("s"))
-                {
-                    return "S";
-                } else if (Title.StartsWith("E") || Title.StartsWith("e"))
-                {
-                    return "E";
-                } else if(Title.StartsWith("A") || Title.StartsWith("a"))
-                {
-                    return "A";
-                }
-                return "";
-            }
-        }
-
-        public string PointTypeVerbose
-        {
-            get 
-            {
-                if (Title.StartsWith("S") || Title.StartsWith("s"))
-                {
-                    return "start";
-                }
-                else if (Title.StartsWith("E") || Title.StartsWith("e"))
-                {
-                    return "end";
-                }
-                else if (Title.StartsWith("A") || Title.StartsWith("a"))
-                {
-                    return "A";
-                }
-                return "";
-            }
-        }
-
-        public string LineNum
-        {
-            get
-            {
-                return GetLineNum();
-            }
-        }
-
-        private string GetLineNum()
-        {
-            if (this.Title.StartsWith("A"))
-            {
-                //we need to get the line but also omit the arch direction
-                return this.Title.Substring(1, this.Title.Length - 4);
-            }
-            return this.Title.Substring(1, this.Title.Length - 1);
-        }
 
     }
 }

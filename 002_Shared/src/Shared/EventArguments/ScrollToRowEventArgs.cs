@@ -8,5 +8,12 @@ public class ScrollToRowEventArgs
         ReadyToLearnLesson = readyToLearnLesson;
     }
 
+    public ScrollToRowEventArgs(HintsListRow scrollToHint)
+    {
+        ScrollToHint = scrollToHint;
+    }
+
     public LessonRowData ReadyToLearnLesson { get; }
+
+    public HintsListRow ScrollToHint { get; }
 }

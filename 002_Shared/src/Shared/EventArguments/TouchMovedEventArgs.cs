@@ -1,4 +1,4 @@
-using Shared.Controls;
+using Shared.Helpers;
 
 namespace Shared.EventArguments;
 public class TouchMovedEventArgs

@@ -6,16 +6,12 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Shared.Classes;
 using Shared.Helpers;
 using Shared.Model.SqlEntities;
 using Shared.Pages;
 using Shared.Pages.Quizzes;
 using Shared.Server;
-using FenviZoNative.Droid;
-using Shared.PageModels;
 using System.Data;
-using FenviZoNative.Shared;
 
 namespace Shared.Model
 {
@@ -495,7 +491,7 @@ namespace Shared.Model
 
             Console.WriteLine("Setting mode: " + tempMode);
 
-            SetDataForMode(thisKana, null, mode, 10, false);
+            SetDataForMode(thisKana, null, mode, 10, false, false);
 
             MainThread.BeginInvokeOnMainThread(() =>
             {

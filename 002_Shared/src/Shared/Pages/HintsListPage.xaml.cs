@@ -1,8 +1,6 @@
-using Database;
 using Shared.Model.SqlEntities;
 using System.Collections.ObjectModel;
 using Shared.Pages.Rows;
-using zJishoData;
 using Color = Microsoft.Maui.Graphics.Color;
 
 namespace Shared.Pages;

@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using SharedSegueBackGround;
 using Shared.Controls;
 using System;
 using System.Windows.Input;

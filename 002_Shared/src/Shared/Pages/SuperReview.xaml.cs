@@ -1,13 +1,11 @@
 using System.Runtime.CompilerServices;
 
-using zTango.Classes;
 
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using GalaSoft.MvvmLight.Command;
 
 using WebModels;
-using Shared.Classes;
 
 namespace Shared.Pages;
 

@@ -5,5 +5,6 @@ namespace Shared
         None,
         Paywall,
         Ads,
+        All,
     }
 }

@@ -70,7 +70,7 @@ namespace Shared.Controls
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                bool darkMode = Global.ColorScheme == ColorScheme.Dark;
+                bool darkMode = Global.ColorScheme == ColorSchemes.Dark;
                 TitleTextColor = darkMode ? Theme.PrimaryTextColor100_Dark : Theme.PrimaryTextColor100_Light;
                 SubTitleTextColor = darkMode ? Theme.PrimaryTextColor70_Dark : Theme.PrimaryTextColor70_Light;
                 CircleTextColor = Theme.LightFlatGrey;

@@ -7,6 +7,7 @@ using Android.Views;
 using Microsoft.Maui.Controls.Handlers.Compatibility;
 using Microsoft.Maui.Controls.Platform;
 using Shared.Controls;
+using Shared.Helpers;
 
 namespace Shared.Platforms.Android.Renderers
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Shared.Services;
 using Shared.Extensions;
 
 namespace Shared.Pages;
@@ -70,11 +69,11 @@ public class SubLevelSelectViewModel : ViewModel
         {
             levelRowDatas.Add(
                 item: new Controls.LevelRowData(
-                    navigationHandler: this,
-                    levelDBRef: levelsForTier[0],
-                    circleBackgroundColor: levelColor,
-                    isSpacer: true,
-                    isSpacerFirst: true
+                    parentViewModel: this,
+                    l: levelsForTier[0],
+                    levelColor: levelColor,
+                    blankRow: true,
+                    topBlankRow: true
                 )
             );
 
@@ -85,11 +84,11 @@ public class SubLevelSelectViewModel : ViewModel
 
             levelRowDatas.Add(
                     item: new Controls.LevelRowData(
-                        navigationHandler: this,
-                        levelDBRef: levelDBRef,
-                        circleBackgroundColor: levelColor,
-                        isSpacer: false,
-                    isSpacerFirst: false
+                        parentViewModel: this,
+                        l: levelDBRef,
+                        levelColor: levelColor,
+                        blankRow: false,
+                    topBlankRow: false
                     )
             );
         });
@@ -99,11 +98,11 @@ public class SubLevelSelectViewModel : ViewModel
         {
             levelRowDatas.Add(
                 item: new Controls.LevelRowData(
-                    navigationHandler: this,
-                    levelDBRef: levelsForTier[0],
-                    circleBackgroundColor: levelColor,
-                    isSpacer: true,
-                    isSpacerFirst: false
+                    parentViewModel: this,
+                    l: levelsForTier[0],
+                    levelColor: levelColor,
+                    blankRow: true,
+                    topBlankRow: false
                 )
             );
 
@@ -135,8 +134,8 @@ public class SubLevelSelectViewModel : ViewModel
 
             await Navigation.PushAsync(
                     page: new LessonSelectPage(
-                        levelID: selectedLevelRowData.l.pk,
-                        levelSortOrder: selectedLevelRowData.l.sortOrder,
+                        levelPk: selectedLevelRowData.l.pk,
+                        levelNum: selectedLevelRowData.l.sortOrder,
                         levelColor: selectedLevelRowData.CircleBackgroundColor
                     ),
                     animated: false

@@ -1,9 +1,7 @@
-using Shared.BusinessLayers;
 using Shared.Model;
 using Shared.Pages.Rows;
 using SharedClasses;
 using System.Collections.Generic;
-using static Shared.Model.CommonEntities;
 
 namespace Shared.Pages.AppSpecific.Kanji;
 

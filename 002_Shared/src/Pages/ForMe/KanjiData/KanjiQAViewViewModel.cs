@@ -5,7 +5,6 @@ using Shared.Pages.AppSpecific;
 using Shared.Pages.AppSpecific.Kanji;
 using Shared.Pages.AppSpecific.Kanji.KanjiData;
 using Shared.Server;
-using Global;
 using WebModels;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Shared.Classes;
 using Shared.Helpers;
 using Shared.Model.SqlEntities;
 using Shared.Pages;
@@ -10,7 +9,6 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Shared.Pages.AppSpecific.Kanji;
 using Shared.Pages.Quizzes;
-using Shared.Resources.Strings;
 using Microsoft.Maui.Graphics;
 
 namespace Shared.Model
@@ -54,7 +52,7 @@ namespace Shared.Model
 
         private int GetProgressBeforeAddingTwoMore()
         {
-            DBSettings dBSettings = DB.GetSettings();
+            SETTINGS dBSettings = DB.GetSettings();
             return dBSettings.KANAQUESTIONCOUNT + 1;
         }
 

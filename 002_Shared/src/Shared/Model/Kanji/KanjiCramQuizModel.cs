@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
-using Shared.Classes;
 using Shared.Helpers;
 using Shared.Model.SqlEntities;
 using Shared.Pages;
 using Shared.Pages.AppSpecific.Kanji;
 using Shared.Pages.Quizzes;
-using Shared.Resources.Strings;
 
 namespace Shared.Model
 {
@@ -48,7 +46,7 @@ namespace Shared.Model
 
         private int GetProgressBeforeAddingTwoMore()
         {
-            DBSettings dBSettings = DB.GetSettings();
+            SETTINGS dBSettings = DB.GetSettings();
             return (int)Math.Ceiling(((double)dBSettings.WORDQUESTIONCOUNT + 1.0) / 2.0);
         }
 
@@ -89,7 +87,7 @@ namespace Shared.Model
         {
 			MainThread.BeginInvokeOnMainThread(async () =>
 			{
-				await quizPageViewModel.Navigation.PushAsync(new KanjiReadingsPage(-1, kj), false).ConfigureAwait(false);
+				await quizPageViewModel.Navigation.PushAsync(new KanjiDetailsPage(-1, kj), false).ConfigureAwait(false);
 			});
         }
 

@@ -1,11 +1,7 @@
-using Shared.Classes;
 using Shared.Helpers;
 using Shared.Model.SqlEntities;
-using Shared.Model.Study;
 using Shared.Pages;
-using Shared.Pages.Compounds.Compounds;
 using Shared.Pages.Quizzes;
-using Shared.Resources.Strings;
 
 namespace Shared.Model
 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
-using Shared.Classes;
 using Shared.Helpers;
 using Shared.Model.SqlEntities;
 using Shared.Pages;
 using Shared.Pages.Quizzes;
-using Shared.Resources.Strings;
 
 namespace Shared.Model
 {

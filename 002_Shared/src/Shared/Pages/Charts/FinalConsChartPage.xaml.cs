@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using SharedClasses.ViewModels.ChartViewModels;
 
 namespace Shared.Pages.Charts;
 

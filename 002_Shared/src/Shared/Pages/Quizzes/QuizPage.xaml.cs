@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
-using Shared.Model.Tango;
-using static Shared.Pages.Admin.ProgsPageViewModel;
 using Shared.Model.SqlEntities;
-using Shared.Spotlights;
-using static Shared.Pages.Menus.HomePageViewModel;
-using Shared.Services;
-using Shared.UIClasses.Animations;
 
 namespace Shared.Pages.Quizzes;
 public partial class QuizPage : ContentPage

@@ -1,8 +1,6 @@
 using System.Windows.Input;
 using Microsoft.Maui.ApplicationModel;
-using Shared.Pages.Forum;
 using Shared.Model;
-using Shared.Model.BaseClassModels;
 using Shared.Model.SqlEntities;
 using Shared.Server;
 

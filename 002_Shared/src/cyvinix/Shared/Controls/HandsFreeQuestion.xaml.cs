@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Core.Primitives;
-using PopupPageModel;
 using zSpanVerbHelper;
-using Shared.ViewModels;
 
 namespace Shared.Controls;
 

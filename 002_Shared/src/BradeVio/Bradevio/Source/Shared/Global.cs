@@ -58,7 +58,7 @@ public class Global
 
 	public static List<W> AllWords { get; set; }
 
-	public static KanjiWordHelper KanjiWordHelper = null;
+	public static KanjiWordHelper KanjiWordHelper = new KanjiWordHelper();
 
 	public static Global Singleton;
 	public static bool UseKataPronunciations = false; //!used to put and ignore ga for the as;
@@ -222,11 +222,18 @@ public class Global
 			h.PlatformView.BackgroundTintList = global::Android.Content.Res.ColorStateList.ValueOf(global::Android.Graphics.Color.Transparent);
 		});
 
+#if __ANDROID__
 		handlers.AddHandler(typeof(Controls.WriteView), typeof(Shared.Platforms.Android.Renderers.WriteViewRenderer));
+#endif
 	}
 
 	public Page GetStartPage()
 	{
+		if (AppType == AppType.SpanVerbs)
+		{
+			return new NavigationPage(new Pages.AppSpecific.SpanishVerbs.VerbListPage());
+		}
+
 		levelSelectPage = new LevelSelectPage();
 		return new NavigationPage(levelSelectPage);
 	}

@@ -8,7 +8,6 @@ using Shared.Pages.Settings;
 using Shared.Pages.UtilityPages;
 using System.Collections.Generic;
 using System.Windows.Input;
-using static SharedClasses.PageEnums;
 
 namespace Shared.Pages
 {
@@ -176,12 +175,12 @@ namespace Shared.Pages
 
         public ICommand JParserButtonHit
         {
-            get => new Microsoft.Maui.Controls.Command(async () =>{ await Navigation.PushAsync(new Pages.ForMe.JParserView()).ConfigureAwait(false); });
+            get => new Microsoft.Maui.Controls.Command(async () =>{ await Navigation.PushAsync(new Pages.ForMe.JParserInputView()).ConfigureAwait(false); });
         }
 
         public ICommand AutoParserButtonHit
         {
-            get => new Microsoft.Maui.Controls.Command(async () => { await Navigation.PushAsync(new Pages.ForMe.AutoParser.AutoParserView()).ConfigureAwait(false); });
+            get => new Microsoft.Maui.Controls.Command(async () => { await Navigation.PushAsync(new Pages.ForMe.AutoParser.AutoParserInputView()).ConfigureAwait(false); });
         }
 
         public ICommand LoadButtonHit

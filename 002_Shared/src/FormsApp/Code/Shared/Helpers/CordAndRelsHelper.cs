@@ -36,6 +36,7 @@ namespace Shared.Helpers;
 public class Cord
 {
     public int x, y;
+    public double xDouble, yDouble;
     public string direction;
     public string title;
 
@@ -56,6 +57,8 @@ public class Cord
     {
         this.x = (int)x;
         this.y = (int)y;
+        xDouble = x;
+        yDouble = y;
     }
 }
 

@@ -5,7 +5,7 @@ namespace Shared.Helpers
 {
     public static class FormattedStringHelper
     {
-        public static Microsoft.Maui.Controls.FormattedString GetFormattedString(string data, string fontName, int fontSize, Microsoft.Maui.Graphics.Color color)
+        public static Microsoft.Maui.Controls.FormattedString GetFormattedString(this string data, string fontName, int fontSize, Microsoft.Maui.Graphics.Color color)
         {
             var formattedString = new Microsoft.Maui.Controls.FormattedString();
             data = data?.Replace("#c", "ñ");

@@ -10,7 +10,6 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Maui.ApplicationModel;
 
 using Shared.Helpers;
-using Shared.Views;
 
 using Microsoft.Maui;
 using Microsoft.Maui.Graphics.Platform;

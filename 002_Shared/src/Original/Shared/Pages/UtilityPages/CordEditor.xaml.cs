@@ -6,7 +6,6 @@ using Plugin.InAppBilling;
 using Shared;
 using Shared.Controls;
 using Shared.Helpers;
-using Shared.Pages.DialogPages;
 using WebModels;
 
 namespace Shared.Pages.UtilityPages;

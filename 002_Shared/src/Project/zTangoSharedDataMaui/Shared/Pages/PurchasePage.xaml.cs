@@ -2,8 +2,6 @@ using Microsoft.Maui.ApplicationModel;
 using Shared.Controls;
 using Shared.Helpers;
 using System.Runtime.Intrinsics.Arm;
-using zAppModels;
-using zJishoData;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 
 namespace Shared.Pages;

@@ -1,5 +1,4 @@
 using Microsoft.VisualBasic;
-using zSpanVerbHelperShared;
 
 namespace Shared.Pages.AppSpecific.SpanishVerbs;
 

@@ -1,5 +1,3 @@
-using Shared.Pages.ForMe.Scenario;
-using Shared.Pages.ForMe.Scenario.ScenarioViewerLibrary;
 
 namespace Shared.Pages.ForMe.JParser;
 

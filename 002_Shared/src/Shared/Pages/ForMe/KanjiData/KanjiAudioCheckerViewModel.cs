@@ -18,7 +18,7 @@ namespace Shared.Pages.ForMe.KanjiData
     {
         public RangeObservableCollection<AudioCheckRowData> KanjiAudioRows { get; } = new();
 
-        public KanjiAudioCheckerViewModel(Controls.INavigation navigation) : base(navigation)
+        public KanjiAudioCheckerViewModel(INavigation navigation) : base(navigation)
         {
             _ = Task.Run(async () => await LoadData());
         }
@@ -98,7 +98,7 @@ namespace Shared.Pages.ForMe.KanjiData
             new Command(() =>
             {
                 Console.WriteLine($"Playing audio for word: {W.J} : {W.K} : {W.AUDIOFILE}");
-                Global.PlayWithGenderOverride(W.AUDIOFILE);
+                Global.PlayWithGenderOverride(W.AUDIOFILE, DB.GetSettings().VOICEGENDER);
             });
 
         public ICommand GoodButtonHit =>

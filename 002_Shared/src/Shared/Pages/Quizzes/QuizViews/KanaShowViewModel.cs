@@ -5,6 +5,7 @@ using Microsoft.Maui.Graphics;
 using System;
 using System.Windows.Input;
 using Microsoft.Maui.ApplicationModel;
+using SqlEntities = Shared.Model.SqlEntities;
 
 namespace Shared.Pages.Quizzes.QuizViews
 {

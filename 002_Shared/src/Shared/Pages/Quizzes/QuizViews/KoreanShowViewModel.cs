@@ -5,7 +5,7 @@ using Shared.Model;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using static Shared.Model.SqlEntities;
+using SqlEntities = Shared.Model.SqlEntities;
 
 namespace Shared.Pages.Quizzes.QuizViews
 {

@@ -1,4 +1,3 @@
-using Shared.ViewModel;
 
 namespace Shared.Pages.Settings;
 

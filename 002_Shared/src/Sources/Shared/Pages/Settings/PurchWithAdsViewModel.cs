@@ -77,7 +77,6 @@ public class PurchWithAdsViewModel : ViewModel
     {
         //log the person tapping the b or if the screen just closes for some other reason
         ServerHelper.SendCommentFireAndForget("Ads Premium Upgrade Screen Back X Hit", "Ads Premium Upgrade Screen Back X Hit");
-        PopView();
         viewModelForClosingEvent?.PurchWithAdsClosedAfterNoThanks();
     }
 

@@ -2,7 +2,6 @@ namespace Shared.Pages.Quizzes.QuizViews;
 
 using Shared.Model;
 using Shared.Model.SqlEntities;
-using Shared.Services;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
 

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using Shared.Resources;
+using Shared.Helpers;
 
 namespace Shared.Controls;
 

@@ -1,4 +1,3 @@
-using Shared.Pages.ReadingLibrarys.ReadingDisplays;
 using Microsoft.Maui.Controls;
 using System.Collections.Generic;
 using WebModels;

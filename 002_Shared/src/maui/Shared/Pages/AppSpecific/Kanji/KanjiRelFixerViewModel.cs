@@ -614,7 +614,7 @@ namespace Shared.Pages.AppSpecific.Kanji
             dotViews.Add(newDot);
         }
 
-        public Dot GetLatestDotNearCord(Shared.Controls.Cord cord)
+        public Dot GetLatestDotNearCord(Shared.Helpers.Cord cord)
         {
             var minDistance = 50;
             Dot foundDot = null;
@@ -632,7 +632,7 @@ namespace Shared.Pages.AppSpecific.Kanji
             return foundDot;
         }
 
-        public void RelViewTapped(Shared.Controls.Cord cord)
+        public void RelViewTapped(Shared.Helpers.Cord cord)
         {
             if (!String.IsNullOrEmpty(currentSelectedDirection))
             {

@@ -9,7 +9,6 @@ using Shared.Model.SqlEntities;
 using Shared.Pages.Quizzes;
 using Shared.Pages.Rows;
 using System.Windows.Input;
-using WebModels.ServerModel.MethodModels;
 
 namespace Shared.Pages.AppSpecific.Kanji
 {

@@ -7,7 +7,6 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Shared.Model;
 using Shared.Model.SqlEntities;
-using Shared.Pages.Dashboard;
 
 namespace Shared.Pages.Settings {
     public class SettingsViewModel : ViewModel {

@@ -1,6 +1,5 @@
 using WebModels;
 using Shared.Server;
-using Shared.Classes;
 
 namespace Shared.Pages.ForMe;
 

@@ -1,0 +1,13 @@
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace Shared.Pages.Rows;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class LessonViewRow : ViewCell
+{
+    public LessonViewRow()
+    {
+        InitializeComponent();
+    }
+}

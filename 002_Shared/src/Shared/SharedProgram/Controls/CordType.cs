@@ -1,9 +1,0 @@
-namespace Shared.Controls
-{
-    public enum CordType
-    {
-        Start,
-        End,
-        Mid
-    }
-}

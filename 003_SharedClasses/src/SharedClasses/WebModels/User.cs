@@ -1,0 +1,7 @@
+namespace WebModels
+{
+    public class User
+    {
+        public string GUID { get; set; }
+    }
+}

@@ -1,0 +1,177 @@
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.AspNetCore.Builder;
+using Shared.Model;
+using Shared.Model.SqlEntities;
+using Shared.Server;
+using SQLite;
+using TangoServer;
+using WebModels;
+
+namespace Tango.Tests
+{
+    // The server stand-in and the app's client (ServerHelper, ServerProgressHelper) without the UI.
+    // DB and ServerHelper.ServerUrl are static: these tests share the app tests' collection.
+    [Collection("Tango app")]
+    public class ServerTests : IAsyncLifetime
+    {
+        static readonly DateTime T0 = new DateTime(2024, 5, 1, 9, 0, 0);
+
+        WebApplication server;
+        readonly string folder = Directory.CreateTempSubdirectory("tango-server-").FullName;
+
+        public async Task InitializeAsync()
+        {
+            server = await ServerApp.StartAsync("http://127.0.0.1:0");
+            ServerHelper.ServerUrl = server.Urls.First();
+        }
+
+        public async Task DisposeAsync()
+        {
+            ServerHelper.ServerUrl = null;
+            await server.DisposeAsync();
+            Directory.Delete(folder, true);
+        }
+
+        // A device: its own database with SETTINGS (linked to userId), PROG rows and the given kana (J, CORDS).
+        string Device(string name, string userId, params (string J, string Cords)[] kanas)
+        {
+            string path = Path.Combine(folder, name + ".sqlite");
+            using (var c = new SQLiteConnection(path, storeDateTimeAsTicks: true))
+            {
+                c.CreateTable<SETTINGS>();
+                c.CreateTable<Prog>();
+                c.CreateTable<K>();
+                c.Insert(new SETTINGS { id = 1, SERVERUNIQUEID = userId });
+                int id = 1;
+                foreach (var unid in new[] { "k가", "k나", "k다" })
+                {
+                    c.Insert(new Prog { id = id++, CLOUDUNID = unid });
+                }
+                foreach (var k in kanas)
+                {
+                    c.Insert(new K { J = k.J, CORDS = k.Cords });
+                }
+            }
+            DB.InitializeWithoutAppLoad(path);
+            return path;
+        }
+
+        // What a quiz does: the level and the pass time of one row.
+        static void Learn(string path, string unid, int level, DateTime pass)
+        {
+            using (var c = new SQLiteConnection(path, storeDateTimeAsTicks: true))
+            {
+                var prog = c.Table<Prog>().First(o => o.CLOUDUNID == unid);
+                prog.ETOK_LEVEL = level;
+                prog.ETOK_PASS = pass;
+                c.Update(prog);
+            }
+        }
+
+        static int Level(string path, string unid)
+        {
+            using (var c = new SQLiteConnection(path, storeDateTimeAsTicks: true))
+            {
+                return c.Table<Prog>().First(o => o.CLOUDUNID == unid).ETOK_LEVEL;
+            }
+        }
+
+        static async Task Sync(string path)
+        {
+            DB.InitializeWithoutAppLoad(path);
+            await ServerProgressHelper.SyncFireAndForget();
+        }
+
+        [Fact]
+        public async Task FirstContactCreatesTheUserAndItKeepsItsId()
+        {
+            string a = await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com");
+            User cloud = await ServerHelper.AddOrGetICloudUser("icloud-1");
+
+            Assert.True(a.Length > 6);
+            Assert.Equal(a, await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com"));
+            Assert.NotEqual(a, await ServerHelper.GetUserIdWithGoogleAccountOrAdd("b@example.com"));
+            Assert.Equal(cloud.GUID, (await ServerHelper.AddOrGetICloudUser("icloud-1")).GUID);
+            Assert.NotEqual(a, cloud.GUID);
+        }
+
+        [Fact]
+        public async Task LinkedDevicesSyncAndTheNewerRowWinsWhicheverSyncsFirst()
+        {
+            string user = await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com");
+            string a = Device("a", user);
+            string b = Device("b", await ServerHelper.GetUserIdWithGoogleAccountOrAdd("b@example.com"));
+            Learn(a, "k가", 1, T0.AddHours(1));     // A's 가 is newer
+            Learn(b, "k가", 2, T0.AddMinutes(30));
+            Learn(a, "k나", 1, T0.AddHours(1));
+            Learn(b, "k나", 4, T0.AddHours(2));     // B's 나 is newer
+
+            await Sync(a);
+            Assert.Equal(2, await ServerHelper.ProgressCount());
+            await Sync(b);   // B's own user
+            using (var c = new SQLiteConnection(b))
+            {
+                c.Execute("UPDATE SETTINGS SET SERVERUNIQUEID = ?", user);   // linked by typing A's unique ID
+            }
+            await Sync(b);   // B's older 가 loses and A's comes back; B's newer 나 goes up
+            await Sync(a);   // A receives B's 나
+
+            Assert.Equal(new[] { 1, 4, 0 }, new[] { Level(a, "k가"), Level(a, "k나"), Level(a, "k다") });
+            Assert.Equal(new[] { 1, 4, 0 }, new[] { Level(b, "k가"), Level(b, "k나"), Level(b, "k다") });
+            Assert.Equal(2, await ServerHelper.ProgressCount());
+
+            await ServerHelper.RemoveUser();
+            Assert.Equal(0, await ServerHelper.ProgressCount());
+            Learn(b, "k다", 3, T0.AddHours(3));
+            await Sync(b);   // the user is gone: nothing is stored again
+            Assert.Equal(0, await ServerHelper.ProgressCount());
+            Assert.Equal(3, Level(b, "k다"));
+        }
+
+        [Fact]
+        public async Task CommentsAreStoredAndListed()
+        {
+            await ServerHelper.SendCommentFireAndForget("me@example.com", "[User Comment] - the audio is too quiet - []");
+
+            var comment = Assert.Single(await ServerHelper.GetComments());
+            Assert.Equal("me@example.com", comment.addr);
+            Assert.Equal("[User Comment] - the audio is too quiet - []", comment.msg);
+        }
+
+        [Fact]
+        public async Task WritingDataGoesThroughTheAppsCharactersWithoutStrokes()
+        {
+            Device("writer", "", ("가", "[1,1],[;],[2,2]"), ("나", null), ("다", ""));
+
+            WritingData first = await ServerHelper.GetNextWritingData();
+            Assert.Equal("나", first.j);
+            first.cords = "[204,165],[;],[616,612]";
+            await ServerHelper.UpdateWritingData(first);
+
+            Assert.Equal("다", (await ServerHelper.GetNextWritingData()).j);
+            await ServerHelper.UpdateWritingData(new WritingData { j = "다", cords = "[1,1],[;],[2,2]" });
+            Assert.Null(await ServerHelper.GetNextWritingData());
+        }
+
+        [Fact]
+        public async Task WithNoServerTheClientSwallowsItsFailures()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ServerHelper.ServerUrl = "http://" + listener.LocalEndpoint;
+            listener.Stop();
+            string device = Device("offline", "some-user-id");
+            Learn(device, "k가", 1, T0);
+
+            await ServerHelper.SendCommentFireAndForget("title", "message");
+            await ServerProgressHelper.SyncFireAndForget();
+            Assert.Equal("", await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com"));
+            Assert.Equal(0, await ServerHelper.ProgressCount());
+            Assert.Null(await ServerHelper.GetKanjiFixer_Kanji("右"));
+            Assert.False(await ServerHelper.UpdateKanjiFixer_Kanji(new KanjiFixer_Kanji { Kj = "右" }));
+            Assert.Empty(await ServerHelper.GetQAForWord("右"));
+            Assert.Equal(1, Level(device, "k가"));
+        }
+    }
+}
