@@ -1,4 +1,5 @@
 // Stand-in for the phone's screen and touch input (MAUI's platform handlers; there is no device here): the current page as numbered text, driven by commands.
+using System.Diagnostics;
 using System.Globalization;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
@@ -250,12 +251,34 @@ namespace Microsoft.Maui.Hosting
             }
         }
 
-        // Waits until the UI thread has nothing left to do, then lays the current page out again.
+        // Waits until the UI thread has nothing left to do and lays the current page out again. Work the app
+        // handed to the thread pool (Task.Run, ConfigureAwait(false) continuations) may still post to the UI
+        // thread, so this repeats while pool threads are busy or queued, for at most SettleLimitMs.
+        // Timers (Task.Delay) are not waited for: `wait SECONDS` does that.
         void Settle()
         {
-            UiLoop.WaitIdle();
-            OnUi(() => ScreenTree.CurrentPage(app)?.ForceLayout());
-            UiLoop.WaitIdle();
+            var clock = Stopwatch.StartNew();
+            var self = Thread.CurrentThread.IsThreadPoolThread ? 1 : 0;
+            while (true)
+            {
+                UiLoop.WaitIdle();
+                OnUi(() => ScreenTree.CurrentPage(app)?.ForceLayout());
+                UiLoop.WaitIdle();
+                if ((ThreadPool.PendingWorkItemCount == 0 && BusyPoolThreads() <= self) || clock.ElapsedMilliseconds > SettleLimitMs)
+                {
+                    return;
+                }
+                Thread.Sleep(20);
+            }
+        }
+
+        const int SettleLimitMs = 10000;
+
+        static int BusyPoolThreads()
+        {
+            ThreadPool.GetMaxThreads(out var max, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return max - available;
         }
 
         static void OnUi(Action action)

@@ -146,7 +146,8 @@ namespace Microsoft.Maui.Hosting
                             return;
                         }
                         Add(ScreenItemKind.Button, button, depth, disabled,
-                            string.IsNullOrEmpty(button.Text) ? $"button ({OwnerName(button)})" : "button " + Quote(button.Text));
+                            (string.IsNullOrEmpty(button.Text) ? $"button ({OwnerName(button)})" : "button " + Quote(button.Text))
+                            + (IsHighlighted(button) ? " (highlighted)" : ""));
                         return;
                     case ImageButton imageButton:
                         Add(ScreenItemKind.ImageButton, imageButton, depth, disabled, "image button " + ImageName(imageButton.Source));
@@ -227,6 +228,30 @@ namespace Microsoft.Maui.Hosting
                     }
                 }
                 return marks;
+            }
+
+            // A button drawn over a smaller coloured box behind it (SegmentedControl's selection box).
+            static bool IsHighlighted(Button button)
+            {
+                var parent = button.Parent as VisualElement;
+                if (parent == null || !ScreenInput.HasSize(button) || !ScreenInput.HasSize(parent))
+                {
+                    return false;
+                }
+                var centre = ScreenInput.AbsoluteBounds(button).Center;
+                foreach (var sibling in parent.LogicalChildren.TakeWhile(c => c != button).OfType<BoxView>())
+                {
+                    var colour = sibling.Color ?? sibling.BackgroundColor;
+                    if (!sibling.IsVisible || sibling.Opacity <= 0 || colour == null || colour.Alpha < 0.1f || !ScreenInput.HasSize(sibling))
+                    {
+                        continue;
+                    }
+                    if (sibling.Width * sibling.Height < 0.9 * parent.Width * parent.Height && ScreenInput.AbsoluteBounds(sibling).Contains(centre))
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
 
             static IEnumerable<Element> Shown(Element element)

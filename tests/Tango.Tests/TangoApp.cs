@@ -1,0 +1,41 @@
+using System.Text.RegularExpressions;
+using Korean;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Hosting;
+using Shared;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tango.Tests
+{
+    // Starts the app as Program does, on a fresh data folder (or a given one), and drives it as the screen does.
+    public sealed class TangoApp
+    {
+        public readonly string DataFolder;
+        public readonly Screen Screen;
+
+        public TangoApp(AppType appType = AppType.Korean, string dataFolder = null)
+        {
+            DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("tango-app-").FullName;
+            HostSettings.AppDataDirectory = DataFolder;
+            Screen = new Screen(Program.Start(appType));
+            UiLoop.WaitIdle(300);
+        }
+
+        public string Render() => Screen.Render();
+
+        public Page Page => Screen.CurrentPage;
+
+        // The number of the first listed item whose line holds the text.
+        public int Find(string text)
+        {
+            var match = Regex.Matches(Render(), @"^\s*\[(\d+)\](.*)$", RegexOptions.Multiline)
+                .FirstOrDefault(m => m.Groups[2].Value.Contains(text));
+            Assert.True(match != null, $"'{text}' is not on the screen:\n{Render()}");
+            return int.Parse(match.Groups[1].Value);
+        }
+
+        public void Tap(string text) => Screen.Tap(Find(text));
+    }
+}
