@@ -14,6 +14,7 @@ namespace Korean
             App app = null;
             UiLoop.Invoke(() =>
             {
+                Platform.Init(new MainActivity(), null);
                 Global.Singleton = null;
                 var global = new Global(appType, FileSystemHelper.GetDBPath());
                 global.SetInjectionClasses(new AudioPlayer(), null);

@@ -10,7 +10,9 @@ namespace Microsoft.Maui.Hosting
         public static string AppDataDirectory { get; set; } = Environment.GetEnvironmentVariable("TANGO_APPDATA")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "Tango");
         public static string PackageDirectory { get; set; } = AppContext.BaseDirectory;
-        public static DevicePlatform Platform { get; set; } = DevicePlatform.Android;
+        // TANGO_PLATFORM=iOS plays an iPhone (the platform the app's own rules read); anything else plays Android.
+        public static DevicePlatform Platform { get; set; } = string.Equals(Environment.GetEnvironmentVariable("TANGO_PLATFORM"), "iOS", StringComparison.OrdinalIgnoreCase)
+            ? DevicePlatform.iOS : DevicePlatform.Android;
         public static DeviceIdiom Idiom { get; set; } = DeviceIdiom.Phone;
         public static double ScreenWidth { get; set; } = 411;
         public static double ScreenHeight { get; set; } = 823;

@@ -22,10 +22,12 @@ namespace Microsoft.Maui.Hosting
         readonly Application app;
         readonly object sync = new object();
         List<ScreenItem> items = new List<ScreenItem>();
+        readonly int busyAtStart;
 
         public Screen(Application app)
         {
             this.app = app ?? throw new ArgumentNullException(nameof(app));
+            busyAtStart = BusyPoolThreads();
         }
 
         /// <summary>The page on top: the MainPage, or the top of its navigation stack.</summary>
@@ -54,7 +56,7 @@ namespace Microsoft.Maui.Hosting
         {
             var item = Item(n);
             RefuseWhileAlertOpen();
-            OnUi(() => ScreenInput.Type(item, text ?? ""));
+            OnUi(() => ScreenInput.Type(app, item, text ?? ""));
             Settle();
         }
 
@@ -71,7 +73,7 @@ namespace Microsoft.Maui.Hosting
                 throw new ArgumentException("a stroke needs at least one point", nameof(stroke));
             }
             RefuseWhileAlertOpen();
-            var touch = OnUi(() => ScreenInput.BeginStroke(item));
+            var touch = OnUi(() => ScreenInput.BeginStroke(app, item));
 
             // Down at the first point, a move to each further point, up where the finger is.
             OnUi(() => touch.Down(points[0]));
@@ -254,7 +256,8 @@ namespace Microsoft.Maui.Hosting
         // Waits until the UI thread has nothing left to do and lays the current page out again. Work the app
         // handed to the thread pool (Task.Run, ConfigureAwait(false) continuations) may still post to the UI
         // thread, so this repeats while pool threads are busy or queued, for at most SettleLimitMs.
-        // Timers (Task.Delay) are not waited for: `wait SECONDS` does that.
+        // Timers (Task.Delay) are not waited for: `wait SECONDS` does that. Pool threads that were already busy
+        // when the screen was made (a test runner's own) are not the app's work.
         void Settle()
         {
             var clock = Stopwatch.StartNew();
@@ -264,7 +267,7 @@ namespace Microsoft.Maui.Hosting
                 UiLoop.WaitIdle();
                 OnUi(() => ScreenTree.CurrentPage(app)?.ForceLayout());
                 UiLoop.WaitIdle();
-                if ((ThreadPool.PendingWorkItemCount == 0 && BusyPoolThreads() <= self) || clock.ElapsedMilliseconds > SettleLimitMs)
+                if ((ThreadPool.PendingWorkItemCount == 0 && BusyPoolThreads() <= Math.Max(self, busyAtStart)) || clock.ElapsedMilliseconds > SettleLimitMs)
                 {
                     return;
                 }

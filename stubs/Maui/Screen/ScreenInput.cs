@@ -16,6 +16,7 @@ namespace Microsoft.Maui.Hosting
         public static void Tap(Application app, ScreenItem item)
         {
             var element = item.Element;
+            CheckShown(app, item);
             if (!IsEffectivelyEnabled(element))
             {
                 throw new InvalidOperationException($"[{item.Number}] is disabled");
@@ -47,8 +48,9 @@ namespace Microsoft.Maui.Hosting
             Perform(target, item.Number);
         }
 
-        public static void Type(ScreenItem item, string text)
+        public static void Type(Application app, ScreenItem item, string text)
         {
+            CheckShown(app, item);
             if (!IsEffectivelyEnabled(item.Element))
             {
                 throw new InvalidOperationException($"[{item.Number}] is disabled");
@@ -68,8 +70,9 @@ namespace Microsoft.Maui.Hosting
             }
         }
 
-        public static Stroke BeginStroke(ScreenItem item)
+        public static Stroke BeginStroke(Application app, ScreenItem item)
         {
+            CheckShown(app, item);
             var view = FindWritingView(item.Element)
                 ?? throw new InvalidOperationException($"[{item.Number}] is not a writing view");
             if (!IsEffectivelyEnabled(view))
@@ -317,6 +320,24 @@ namespace Microsoft.Maui.Hosting
                 return AbsoluteBounds(visual).Center;
             }
             return null;
+        }
+
+        // The numbers belong to the last render: refuse an item that has left the page or been hidden since.
+        static void CheckShown(Application app, ScreenItem item)
+        {
+            var page = ScreenTree.CurrentPage(app);
+            for (var e = item.Element; e != null; e = e.Parent)
+            {
+                if (e is VisualElement visual && !visual.IsVisible)
+                {
+                    break;
+                }
+                if (e == page)
+                {
+                    return;
+                }
+            }
+            throw new InvalidOperationException($"[{item.Number}] is no longer on the screen: look again");
         }
 
         static bool IsEffectivelyEnabled(Element element)

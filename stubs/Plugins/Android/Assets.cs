@@ -6,15 +6,15 @@ using Microsoft.Maui.Hosting;
 namespace Microsoft.Maui.ApplicationModel
 {
     // Android-only member of MAUI's Platform class; it lives here because its type is an Android Activity.
-    public static class Platform
+    public static partial class Platform
     {
-        public static Activity CurrentActivity { get; } = new Activity();
+        public static Activity CurrentActivity { get; private set; } = new Activity();
     }
 }
 
 namespace Android.App
 {
-    public class Activity
+    public partial class Activity
     {
         public AssetManager Assets { get; } = new AssetManager();
     }

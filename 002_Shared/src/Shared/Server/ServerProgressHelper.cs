@@ -108,7 +108,13 @@ namespace Shared.Server
             {
                 if (row.CLOUDUNID == null || !localByUnid.TryGetValue(row.CLOUDUNID, out var local))
                 {
-                    continue; // not in this app's course
+                    // A character's row is made when it is first learned (ProgressModel.GetOrAddProgForK): make it now.
+                    K kana = row.CLOUDUNID?.StartsWith("k") == true ? await DB.GetKana(row.CLOUDUNID.Substring(1)).ConfigureAwait(false) : null;
+                    if (kana == null)
+                    {
+                        continue; // not in this app's course
+                    }
+                    local = await ProgressModel.GetOrAddProgForK(kana).ConfigureAwait(false);
                 }
 
                 // Read again: a quiz may have changed the row while the sync was on its way.

@@ -1,3 +1,4 @@
+#define __ANDROID__ // the Android build (HostSettings.Platform); the account picker is stood in (stubs/Plugins/Android/Accounts.cs)
 using System;
 using System.Threading.Tasks;
 

@@ -85,7 +85,7 @@ namespace Shared.Pages
 
         public ICommand CommentListButtonHit
         {
-            get => new Microsoft.Maui.Controls.Command(async () => await Navigation.PushAsync(new CommentsList(null)).ConfigureAwait(false));
+            get => new Microsoft.Maui.Controls.Command(async () => await Navigation.PushAsync(new CommentsList(await Server.ServerHelper.GetComments())).ConfigureAwait(false));
         }
 
         public ICommand Test1ButtonHit
