@@ -10,7 +10,8 @@ using WebModels;
 
 namespace Tango.Tests
 {
-    // The server stand-in and the app's client (ServerHelper, ServerProgressHelper) without the UI.
+    // The rules of the app's client (ServerHelper, ServerProgressHelper) against the server stand-in, without the UI;
+    // the jobs that go through the server are in ServerJobTests.
     // DB and ServerHelper.ServerUrl are static: these tests share the app tests' collection.
     [Collection("Tango app")]
     public class ServerTests : IAsyncLifetime
@@ -84,19 +85,6 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public async Task FirstContactCreatesTheUserAndItKeepsItsId()
-        {
-            string a = await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com");
-            User cloud = await ServerHelper.AddOrGetICloudUser("icloud-1");
-
-            Assert.True(a.Length > 6);
-            Assert.Equal(a, await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com"));
-            Assert.NotEqual(a, await ServerHelper.GetUserIdWithGoogleAccountOrAdd("b@example.com"));
-            Assert.Equal(cloud.GUID, (await ServerHelper.AddOrGetICloudUser("icloud-1")).GUID);
-            Assert.NotEqual(a, cloud.GUID);
-        }
-
-        [Fact]
         public async Task LinkedDevicesSyncAndTheNewerRowWinsWhicheverSyncsFirst()
         {
             string user = await ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com");
@@ -127,16 +115,6 @@ namespace Tango.Tests
             await Sync(b);   // the user is gone: nothing is stored again
             Assert.Equal(0, await ServerHelper.ProgressCount());
             Assert.Equal(3, Level(b, "k다"));
-        }
-
-        [Fact]
-        public async Task CommentsAreStoredAndListed()
-        {
-            await ServerHelper.SendCommentFireAndForget("me@example.com", "[User Comment] - the audio is too quiet - []");
-
-            var comment = Assert.Single(await ServerHelper.GetComments());
-            Assert.Equal("me@example.com", comment.addr);
-            Assert.Equal("[User Comment] - the audio is too quiet - []", comment.msg);
         }
 
         [Fact]
@@ -171,6 +149,7 @@ namespace Tango.Tests
             Assert.Null(await ServerHelper.GetKanjiFixer_Kanji("右"));
             Assert.False(await ServerHelper.UpdateKanjiFixer_Kanji(new KanjiFixer_Kanji { Kj = "右" }));
             Assert.Empty(await ServerHelper.GetQAForWord("右"));
+            Assert.Empty(await ServerHelper.GetComments());   // the comments list takes a list, never null
             Assert.Equal(1, Level(device, "k가"));
         }
     }

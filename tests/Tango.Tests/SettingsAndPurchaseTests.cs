@@ -1,42 +1,390 @@
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Devices;
 using Microsoft.Maui.Hosting;
+using Plugin.InAppBilling;
 using Shared;
 using Shared.Model;
+using Shared.Model.SqlEntities;
+using Shared.Pages;
+using Shared.Pages.Charts;
+using Shared.Pages.Quizzes;
+using Shared.Pages.Settings;
+using SQLite;
 
 namespace Tango.Tests
 {
+    // Hangul charts, Settings, buying a level and going premium (issue 7), driven as the text screen drives them.
+    // The monetization strategy is read from SETTINGS.MONETIZATIONTYPEINDEX as the app starts (1 Paywall,
+    // 2 Ads, 0 None); the Korean app sells nothing on Android, so its ads run with the platform set to iOS.
     public class SettingsAndPurchaseTests
     {
+        const string NoLevelIntros = "LVLDESCSHOWNCOUNT1 = 3, LVLDESCSHOWNCOUNT2 = 3, LVLDESCSHOWNCOUNT3 = 3";
+        const string AdsAfterTheFirstLesson = "MONETIZATIONTYPEINDEX = 2, FIRSTLESSONCOMPLETED = 1, RATEMESHOWN = 1";
+
         [Fact]
-        public void Dbg()
+        public void EachKoreanLevelsChartButtonOpensItsHangulChartAndBackReturnsToTheLessons()
         {
-            var folder = Directory.CreateTempSubdirectory("tango-h7-").FullName;
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "db.sqlite"), Path.Combine(folder, "db.sqlite"));
-            using (var c = new SQLite.SQLiteConnection(Path.Combine(folder, "db.sqlite")))
+            var app = Start(AppType.Korean, NoLevelIntros);
+            var charts = new (string Level, string Button, Type Page, string Shows)[]
             {
-                c.Execute("UPDATE SETTINGS SET MONETIZATIONTYPEINDEX=2, FIRSTLESSONCOMPLETED=1, RATEMESHOWN=1, ADSPURCHASESCREENSHOWN=1");
+                ("Level 1", "Basic Characters", typeof(BasicHangulChartPage), "label \"ㅑ\""),
+                ("Level 2", "Double Characters", typeof(DoubleHangulChartPage), "label \"ㅘ\""),
+                ("Level 3", "Final Consonants", typeof(FinalConsChartPage), "label \"Final pronunciations: \""),
+            };
+            foreach (var chart in charts)
+            {
+                app.Tap(chart.Level);
+                WaitFor(app, s => s.Contains(chart.Button));
+                app.Tap(chart.Button);
+                Assert.IsType(chart.Page, app.Page);
+                var screen = app.Render();
+                Assert.Contains($"label \"{chart.Button}\"", screen);
+                Assert.Contains(chart.Shows, screen);
+
+                app.Tap("backx.png");
+                Assert.IsType<LessonSelectPage>(app.Page);
+                app.Tap("backx.png");
             }
-            var app = new TangoApp(AppType.Kanji, folder);
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            Console.Error.WriteLine(app.Render() + sw.ElapsedMilliseconds);
-            app.Tap("JLPT N5");
-            Console.Error.WriteLine(app.Render() + sw.ElapsedMilliseconds);
-            UiLoop.WaitIdle(500);
-            app.Screen.Tap(3);
-            app.Tap("Go Premium");
-            Thread.Sleep(1000); UiLoop.WaitIdle();
-            Dump(app.Page, 0);
-            app.Tap("Upgrade");
-            Thread.Sleep(4000); UiLoop.WaitIdle();
-            Dump(app.Page, 0);
         }
 
-        static void Dump(Element e, int d)
+        [Fact]
+        public void SettingsControlsWriteTheirColumnsTheFontRaisesFontChangedAndTheButtonsOpenTheirPages()
         {
-            if (e is VisualElement v)
-                Console.Error.WriteLine($"{new string(' ', d * 2)}{e.GetType().Name} vis={v.IsVisible} {v.X},{v.Y} {v.Width}x{v.Height} {(e as Label)?.Text}");
-            foreach (var c in e.LogicalChildren) Dump(c, d + 1);
+            var app = Start(AppType.Korean, NoLevelIntros);
+            OpenSettings(app, "Level 1");
+            var fontChanges = 0;
+            EventHandler<EventArgs> counter = (s, e) => fontChanges++;
+            Global.FontChanged += counter;
+            try
+            {
+                app.Tap("button \"Female\"");
+                app.Tap("button \"Keyboard\"");
+                app.Tap("button \"Self Grade\"");
+                app.Tap("button \"2\"");
+                app.Tap("button \"Off\"");
+                Assert.Equal(0, fontChanges);
+                app.Tap("button \"Stylized\"");
+                WaitFor(app, s => fontChanges > 0);   // raised half a second later
+                Assert.Equal(1, fontChanges);
+            }
+            finally
+            {
+                Global.FontChanged -= counter;
+            }
+            var settings = DB.GetSettings();
+            Assert.Equal((1, 1, 1, 1, 0, 1), (settings.VOICEGENDER, settings.HANGULETOKANSWERFORMAT, settings.HANGULKTOEANSWERFORMAT,
+                settings.KANAQUESTIONCOUNT, settings.AUDIOSPEED, settings.MAINFONT));
+            Assert.Equal(1, Global.JapaneseFontIndex);
+
+            Assert.DoesNotContain("Cloud Backup", app.Render());
+            app.Tap("Send Feedback");
+            Assert.IsType<SettingsSendFeedbackPage>(app.Page);
+
+            // Cloud Backup is offered once anything has been bought.
+            app.Screen.Back();
+            app.Tap("darkbackx.png");
+            DB.ExecuteAsync("UPDATE SETTINGS SET PURCH2 = 1").GetAwaiter().GetResult();
+            app.Tap("gear.png");
+            app.Tap("Cloud Backup");
+            Assert.IsType<CloudBackupPage>(app.Page);
+        }
+
+        [Fact]
+        public void TappingALockedLessonOpensThePurchasePageWhereBuyingAndRestoringAreRefusedAndNoThanksGoesBack()
+        {
+            var app = Start(AppType.Kanji, "MONETIZATIONTYPEINDEX = 1");
+            OpenKanjiLessons(app);
+            app.Tap("\"Lesson 3\"");
+            Assert.IsType<PurchasePage>(app.Page);
+            WaitFor(app, s => s.Contains("label \"Unlock for $9.99 (40% off)\""));
+
+            app.Tap("Unlock for $9.99");
+            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
+            Assert.False(Global.AnyPurchasesMade());
+
+            WaitFor(app, s => s.Contains("Unlock for $9.99"), 6000);
+            app.Tap("Restore Purchases");
+            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
+            WaitFor(app, s => s.Contains("NO, THANKS"), 6000);
+            app.Tap("NO, THANKS");
+            Assert.IsType<LessonSelectPage>(app.Page);
+            Assert.Contains("row \"両\" \"Lesson 3\" \"うち, おじいさん, おばあさん\" \"Locked\"", app.Render());
+            Assert.False(Global.AnyPurchasesMade());
+        }
+
+        [Fact]
+        public void APurchaseTheStoreLetsThroughUnlocksTheLevelAndTheLessonsOpen()
+        {
+            var app = Start(AppType.Kanji, "MONETIZATIONTYPEINDEX = 1");
+            try
+            {
+                OpenKanjiLessons(app);
+                app.Tap("\"Lesson 3\"");
+                WaitFor(app, s => s.Contains("Unlock for $9.99"));
+
+                // The page's one purchase button buys the single level it was opened for.
+                InAppBillingStandIn.CompleteNextPurchase("level_one_one_time_purch");
+                app.Tap("Unlock for $9.99");
+                WaitFor(app, s => s.Contains("label \"Purchase successful!\""));
+                var settings = DB.GetSettings();
+                Assert.Equal((1, 0), (settings.PURCH1, settings.PURCH2));
+
+                WaitFor(app, s => app.Page is LessonSelectPage && !s.Contains("Locked"));
+                app.Tap("\"Lesson 3\"");
+                Assert.IsType<QuizPage>(app.Page);
+            }
+            finally
+            {
+                InAppBillingStandIn.Reset();
+            }
+        }
+
+        [Fact]
+        public void GoPremiumInSettingsOpensThePremiumPageWhereUpgradingAndRestoringAreRefusedAndNoThanksGoesBack()
+        {
+            var app = Start(AppType.Kanji, AdsAfterTheFirstLesson, "ADSPURCHASESCREENSHOWN = 1");
+            OpenKanjiLessons(app);
+            app.Tap("gear.png");
+            app.Tap("Go Premium");
+            Assert.IsType<PurchWithAdsPage>(app.Page);
+            WaitFor(app, s => s.Contains("label \"Upgrade for $9.99 (40% off)\""));
+
+            app.Tap("Upgrade for $9.99");
+            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
+            WaitFor(app, s => s.Contains("Upgrade for $9.99"), 6000);
+            app.Tap("Restore Purchases");
+            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
+            Assert.False(Global.AnyPurchasesMade());
+
+            app.Tap("backx.png");
+            Assert.IsType<SettingsPage>(app.Page);
+            app.Tap("Go Premium");
+            WaitFor(app, s => s.Contains("Upgrade for $9.99"));
+            app.Tap("NO, THANKS");
+            Assert.IsType<SettingsPage>(app.Page);
+            Assert.False(Global.AnyPurchasesMade());
+        }
+
+        [Fact]
+        public void UnderAdsALessonOffersPremiumOnceThenShowsAnInterstitialNearItsEnd()
+        {
+            OnIPhone(() =>
+            {
+                var app = Start(AppType.Korean, AdsAfterTheFirstLesson, NoLevelIntros,
+                    "HANGULETOKANSWERFORMAT = 2, KANAQUESTIONCOUNT = 0, AUDIOSPEED = 0");
+                Assert.Equal(MonetizationStrat.Ads, Global.MonetizationStrat);
+                app.Tap("Level 1");
+
+                // The premium page comes when one character is left, once.
+                app.Tap("\"가, 나, 사\"");
+                TapWhenShown(app, "button \"OK\"");   // the hint
+                AnswerShownCharacter(app);
+                AnswerShownCharacter(app);
+                var screen = WaitFor(app, s => s.Contains("== PurchWithAdsPage =="));
+                Assert.Contains("label \"Premium is also available in the settings menu.\"", screen);
+                WaitFor(app, s => DB.GetSettings().ADSPURCHASESCREENSHOWN == 1);
+                TapWhenShown(app, "NO, THANKS");
+                AnswerShownCharacter(app);
+                WaitFor(app, s => s.Contains("\"가, 나, 사\" \"Learned\""));
+
+                // From then on it is an ad: the interstitial, or the premium page and the interstitial after No thanks.
+                var shown = Printed(() =>
+                {
+                    app.Tap("\"기, 니, 시\"");
+                    AnswerShownCharacter(app);
+                    AnswerShownCharacter(app);
+                    var next = WaitFor(app, s => s.Contains("== PurchWithAdsPage ==") || s.Contains("Memorize this character..."));
+                    if (next.Contains("== PurchWithAdsPage =="))
+                    {
+                        TapWhenShown(app, "NO, THANKS");
+                    }
+                    WaitFor(app, s => app.Page is QuizPage);
+                });
+                Assert.Contains("[ad] interstitial YOUR_IOS_KOREAN_INTERSTITIAL_AD_UNIT_ID (shows nothing)", shown);
+            });
+        }
+
+        [Fact]
+        public void PaywallLocksLessonsFromSortOrderThreeUntilTheirLevelIsBoughtAndOtherStrategiesLockNothing()
+        {
+            var locked = KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1");
+            Assert.Equal(Enumerable.Range(3, 57).Select(n => $"Lesson {n}"), locked);
+            Assert.Equal(57, KanjiLockedLessons("MONETIZATIONTYPEINDEX = 9").Count);   // unknown: Paywall
+            Assert.Equal(57, KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1, PURCH2 = 1").Count);
+            Assert.Empty(KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1, PURCH1 = 1"));
+            Assert.Empty(KanjiLockedLessons("MONETIZATIONTYPEINDEX = 2"));
+            Assert.Empty(KanjiLockedLessons("MONETIZATIONTYPEINDEX = 0"));
+
+            // The Korean app sells nothing on Android, whatever the database says.
+            var app = Start(AppType.Korean, NoLevelIntros, "MONETIZATIONTYPEINDEX = 1");
+            Assert.Equal(MonetizationStrat.None, Global.MonetizationStrat);
+            app.Tap("Level 1");
+            Assert.DoesNotContain("Locked", WaitFor(app, s => s.Contains("Ready To Learn!")));
+        }
+
+        [Fact]
+        public void QuestionsPerCharacterAndTheVoiceChosenInSettingsShapeTheNextLesson()
+        {
+            var app = Start(AppType.Korean, NoLevelIntros);
+            OpenSettings(app, "Level 1");
+            app.Tap("button \"Multiple Choice\"");
+            app.Tap("button \"1\"");
+            app.Tap("button \"Female\"");
+            app.Tap("darkbackx.png");
+
+            app.Tap("\"가, 나, 사\"");
+            TapWhenShown(app, "button \"OK\"");   // the hint
+            var played = Printed(() =>
+            {
+                AnswerShownCharacter(app);
+                AnswerShownCharacter(app);
+                AnswerShownCharacter(app);
+            });
+            Assert.Contains("[audio] AudioFiles/나_F.mp3 (not in package)", played);
+            WaitFor(app, s => s.Contains("\"가, 나, 사\" \"Learned\""));
+        }
+
+        [Fact]
+        public void AnswerFormatsChosenInSettingsPickTheNextLessonsQuestionsAndKanjisWritingRowPicksDrawing()
+        {
+            var app = Start(AppType.Korean, NoLevelIntros, "KANAQUESTIONCOUNT = 1");
+            OpenSettings(app, "Level 1");
+            Assert.DoesNotContain("Writing Lessons", app.Render());
+            app.Tap("button \"Multiple Choice\"");
+            app.Tap("button \"Self Grade\"");
+            app.Tap("darkbackx.png");
+            app.Tap("\"가, 나, 사\"");
+            TapWhenShown(app, "button \"OK\"");   // the hint
+            AnswerShownCharacter(app);
+            AnswerShownCharacter(app);
+            WaitFor(app, s => s.Contains("Show Answer"));
+
+            // Writing as the E->K answer makes the first question a drawing.
+            app.Tap("backx.png");
+            app.Tap("gear.png");
+            app.Tap("button \"Writing\"");
+            app.Tap("darkbackx.png");
+            app.Tap("\"가, 나, 사\"");
+            TapWhenShown(app, "button \"OK\"");   // the hint
+            WaitFor(app, s => s.Contains("writing view"));
+
+            // The Kanji app has a Writing Lessons row: it picks drawing for a single-kanji word's second question.
+            app = Start(AppType.Kanji);
+            OpenKanjiLessons(app);
+            app.Tap("gear.png");
+            var screen = app.Render();
+            Assert.Contains("label \"Questions Per Word:\"", screen);
+            Assert.DoesNotContain("English To Korean Answer Format:", screen);
+            var single = new W { J = "姉[あね]" };
+            app.Screen.Tap(app.Find("label \"Writing Lessons:\"") + 1);
+            Assert.Equal(0, DB.GetSettings().WRITING);
+            Assert.Equal(QuizMode.EAndKToMulti, NexterKanjiCram.GetNext(new Random(1), single, 1));
+            app.Screen.Tap(app.Find("label \"Writing Lessons:\"") + 2);
+            Assert.Equal(1, DB.GetSettings().WRITING);
+            Assert.Equal(QuizMode.EAndKToDraw, NexterKanjiCram.GetNext(new Random(1), single, 1));
+        }
+
+        // ---- helpers ----
+
+        // The app started on a fresh data folder whose packaged database first had these SETTINGS assignments
+        // (the settings the app reads as it starts, such as MONETIZATIONTYPEINDEX).
+        static TangoApp Start(AppType appType, params string[] settings)
+        {
+            // A lesson list left open by an earlier test keeps this static set, and a new list would then never check progress.
+            Global.IsProgressRefreshLoopRunning = false;
+            InAppBillingStandIn.Reset();
+            var folder = Directory.CreateTempSubdirectory("tango-app-").FullName;
+            if (settings.Length > 0)
+            {
+                var db = Path.Combine(folder, "db.sqlite");
+                File.Copy(Path.Combine(HostSettings.PackageDirectory, "db.sqlite"), db);
+                using (var connection = new SQLiteConnection(db))
+                {
+                    connection.Execute("UPDATE SETTINGS SET " + string.Join(", ", settings));
+                }
+            }
+            return new TangoApp(appType, folder);
+        }
+
+        static void OnIPhone(Action test)
+        {
+            HostSettings.Platform = DevicePlatform.iOS;
+            try
+            {
+                test();
+            }
+            finally
+            {
+                HostSettings.Platform = DevicePlatform.Android;
+            }
+        }
+
+        static void OpenSettings(TangoApp app, string level)
+        {
+            app.Tap(level);
+            WaitFor(app, s => s.Contains("Ready To Learn!"));
+            app.Tap("gear.png");
+            Assert.IsType<SettingsPage>(app.Page);
+        }
+
+        static void OpenKanjiLessons(TangoApp app)
+        {
+            app.Tap("JLPT N5");
+            WaitFor(app, s => s.Contains("Ready To Learn!"));
+        }
+
+        static List<string> KanjiLockedLessons(string settings)
+        {
+            var app = Start(AppType.Kanji, settings);
+            OpenKanjiLessons(app);
+            return System.Text.RegularExpressions.Regex.Matches(app.Render(), "\"(Lesson \\d+)\" \"[^\"]*\" \"Locked\"")
+                .Select(m => m.Groups[1].Value).ToList();
+        }
+
+        // Taps OK on the "Memorize this character..." question shown, then waits for the next page or question.
+        static void AnswerShownCharacter(TangoApp app)
+        {
+            WaitFor(app, s => s.Contains("Memorize this character..."));
+            var view = ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView;
+            app.Tap("label \"OK\"");
+            WaitFor(app, s => !(app.Page is QuizPage) || ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView != view);
+        }
+
+        static void TapWhenShown(TangoApp app, string text)
+        {
+            WaitFor(app, s => s.Contains(text));
+            app.Tap(text);
+        }
+
+        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 10000)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (true)
+            {
+                var screen = app.Render();
+                if (condition(screen))
+                {
+                    return screen;
+                }
+                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
+                Thread.Sleep(50);
+            }
+        }
+
+        // The lines written to standard output while the action runs ([audio] from the player, [ad] from the ads stand-in).
+        static List<string> Printed(Action action)
+        {
+            var original = Console.Out;
+            var captured = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(captured));
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+            return captured.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
         }
     }
 }

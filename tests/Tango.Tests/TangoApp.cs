@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Korean;
 using Microsoft.Maui.Controls;
@@ -19,6 +20,8 @@ namespace Tango.Tests
         {
             DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("tango-app-").FullName;
             HostSettings.AppDataDirectory = DataFolder;
+            // a new process starts with the gear free; the previous test's app may have left it taken
+            typeof(Shared.ViewModel).GetField("isShowingSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Screen = new Screen(Program.Start(appType));
             UiLoop.WaitIdle(300);
         }

@@ -99,6 +99,7 @@ namespace Shared.Model
             currentW = w;
             switch (quizMode)
             {
+                case QuizMode.Show: // what N1QuizModel passes
                 case QuizMode.KjShow:
                     this.QuestionAnswerView = new KoreanShowView(this, w);
                     break;
@@ -125,6 +126,8 @@ namespace Shared.Model
                 case QuizMode.KjToE:
                     break;
                 case QuizMode.EToKToKj:
+                case QuizMode.EAndKToMulti: // NexterKanjiCram's single-kanji modes; KjDrawViewModel shows them
+                case QuizMode.EAndKToDraw:
                 case QuizMode.KjDraw100:
                 case QuizMode.KjDraw70:
                 case QuizMode.KjDraw20:

@@ -325,8 +325,12 @@ namespace Microsoft.Maui.Controls
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
         }
 
+        // The item the app last scrolled to (the whole list is always shown; the screen marks this row).
+        internal object ScrolledTo { get; private set; }
+
         public void ScrollTo(object item, ScrollToPosition position, bool animated)
         {
+            ScrolledTo = item;
         }
 
         IEnumerable<View> Rows()

@@ -42,6 +42,8 @@ namespace Microsoft.Maui.Controls
         object leafOwner;
         bool applying;
         bool detached;
+        int applyingThread;
+        bool changedWhileApplying;
 
         public readonly Binding Binding;
         public bool FromStyle;
@@ -102,14 +104,29 @@ namespace Microsoft.Maui.Controls
             {
                 value = string.Format(Binding.StringFormat, value);
             }
-            applying = true;
+            lock (listened)
+            {
+                applying = true;
+                applyingThread = Environment.CurrentManagedThreadId;
+            }
             try
             {
                 target.SetValueFromBinding(property, value);
             }
             finally
             {
-                applying = false;
+                bool again;
+                lock (listened)
+                {
+                    applying = false;
+                    again = changedWhileApplying;
+                    changedWhileApplying = false;
+                }
+                // the source changed on another thread while this thread applied the value it had read before: read it again
+                if (again)
+                {
+                    UiLoop.Post(Apply);
+                }
             }
         }
 
@@ -128,9 +145,13 @@ namespace Microsoft.Maui.Controls
 
         void OnSourceChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (applying)
+            lock (listened)
             {
-                return;
+                if (applying)
+                {
+                    changedWhileApplying |= applyingThread != Environment.CurrentManagedThreadId;
+                    return;
+                }
             }
             if (string.IsNullOrEmpty(e.PropertyName) || parts.Contains(e.PropertyName) || e.PropertyName == "Item[]")
             {

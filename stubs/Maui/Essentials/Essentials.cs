@@ -13,7 +13,9 @@ namespace Microsoft.Maui.Hosting
         // TANGO_PLATFORM=iOS plays an iPhone (the platform the app's own rules read); anything else plays Android.
         public static DevicePlatform Platform { get; set; } = string.Equals(Environment.GetEnvironmentVariable("TANGO_PLATFORM"), "iOS", StringComparison.OrdinalIgnoreCase)
             ? DevicePlatform.iOS : DevicePlatform.Android;
-        public static DeviceIdiom Idiom { get; set; } = DeviceIdiom.Phone;
+        // TANGO_IDIOM=Tablet plays a tablet (e.g. the Kanji grid's tablet page); anything else plays a phone.
+        public static DeviceIdiom Idiom { get; set; } = string.Equals(Environment.GetEnvironmentVariable("TANGO_IDIOM"), "Tablet", StringComparison.OrdinalIgnoreCase)
+            ? DeviceIdiom.Tablet : DeviceIdiom.Phone;
         public static double ScreenWidth { get; set; } = 411;
         public static double ScreenHeight { get; set; } = 823;
         public static double Density { get; set; } = 2.625;
@@ -25,7 +27,18 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class MainThread
     {
-        public static void BeginInvokeOnMainThread(Action action) => UiLoop.Post(action);
+        // As Essentials does: called on the main thread, the action runs at once; from any other thread it is posted.
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            if (UiLoop.IsUiThread)
+            {
+                action();
+            }
+            else
+            {
+                UiLoop.Post(action);
+            }
+        }
     }
 
     public static class Permissions

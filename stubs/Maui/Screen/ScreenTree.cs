@@ -202,7 +202,9 @@ namespace Microsoft.Maui.Hosting
                 var item = Add(ScreenItemKind.Row, rowView, depth, disabled, "");
                 var texts = new List<string>();
                 Walk(rowView, depth + 1, disabled, texts);
-                Lines[line] = $"{Indent(depth)}[{item.Number}] row" + (texts.Count > 0 ? " " + string.Join(" ", texts) : "") + (disabled ? " (disabled)" : "");
+                var scrolledTo = IsRowView(rowView, out var list, out var rowData) && rowData != null && list is ListView listView && listView.ScrolledTo == rowData;
+                Lines[line] = $"{Indent(depth)}[{item.Number}] row" + (texts.Count > 0 ? " " + string.Join(" ", texts) : "") + (disabled ? " (disabled)" : "")
+                    + (scrolledTo ? " (scrolled to)" : "");
             }
 
             // The round marks drawn over a writing view (DrawView's start and end dots: text-less buttons

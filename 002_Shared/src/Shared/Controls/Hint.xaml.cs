@@ -134,7 +134,7 @@ namespace Shared.Controls
                 if (propertyName == "Width" || propertyName == "Height" || propertyName == "IsVisible" ||
                     propertyName == "Data1" || propertyName == "AudioFile" || propertyName == "TitleText")  {
                     if (Height > -1 && Width > -1 && IsVisible) {
-                    if (!String.IsNullOrEmpty (TitleText) && !String.IsNullOrEmpty(Data1)) { 
+                    if (!String.IsNullOrEmpty ((string)GetValue (TitleTextProperty)) && !String.IsNullOrEmpty((string)GetValue (Data1Property))) { 
                         MainThread.BeginInvokeOnMainThread (() => { Draw (); });
                     }
                     }

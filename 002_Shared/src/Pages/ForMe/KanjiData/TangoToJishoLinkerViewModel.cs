@@ -80,7 +80,8 @@ public class TangoRowData
     public TangoRowData(W w)
     {
         W = w;
-        Title = $"{w.KJ}  {w.K?.Replace(".", "")}  {w.ENG}";
+        string kana = w.K?.Replace(".", "");
+        Title = kana == w.KJ ? $"{w.KJ}  {w.ENG}" : $"{w.KJ}  {kana}  {w.ENG}";
     }
 
     public W W { get; }

@@ -61,6 +61,11 @@ namespace Shared.Model
             }
 
             currentQuestion = SetNextQuestion();
+            if (currentQuestion == null)
+            {
+                QuizDone?.Invoke(this, new EventArgs());
+                return;
+            }
 
             Task.Run(async () =>
             {
@@ -92,7 +97,7 @@ namespace Shared.Model
             }
 
             currentQuestionIndex++;
-            return questions[currentQuestionIndex];
+            return currentQuestionIndex < questions.Count ? questions[currentQuestionIndex] : null; // past the last: the quiz is done
         }
 
         private async Task ShowCurrentQuestion()

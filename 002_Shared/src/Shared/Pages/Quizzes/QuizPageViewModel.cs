@@ -115,7 +115,6 @@ public class QuizPageViewModel : ViewModel
 
         Task.Run(async () =>
         {
-            ServerProgressHelper.SyncFireAndForget();
 
 
             // quizzes are used by DefinitionPage and vocabulary pages, so if g is null
@@ -144,7 +143,7 @@ public class QuizPageViewModel : ViewModel
                     ServerHelper.SendCommentFireAndForget("LogFirstLoadToPurchPath", "Lesson 2 complete");
                 }
             }
-            
+            ServerProgressHelper.SyncFireAndForget(); // after the lesson's progress is written (it ran first and sent none of it)
             this.CodeToRunBeforePoppingView();
             this.PopView();
             

@@ -26,6 +26,7 @@ namespace Shared.Pages
 			Global.ActivityLogger.LogPageSegue(loggerViewDescription, "Constructing");
 
 			ListMargins = new Microsoft.Maui.Thickness(0, Global.TopiOSSafeAreaMargin, 0, Global.BotiOSSafeAreaMargin);
+			IsForMeButtonsVisible = IsUtilityBarVisible = Global.IsForMe;
 			Task.Run(async () => { await Initialize(); });
 		}
 		#endregion Constructor

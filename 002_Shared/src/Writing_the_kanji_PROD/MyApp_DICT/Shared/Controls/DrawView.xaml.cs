@@ -477,6 +477,7 @@ public partial class DrawView : ContentView
             writeViewDrawable.ResetLines();
 
             AddDotsForLine();
+            this.StrokeAbsoluteLayoutView.IsEnabled = true; // a finished kanji disabled it (WriteViewLineDone): practise again
         });
     }
 

@@ -155,9 +155,12 @@ namespace Shared.Pages.Quizzes.QuizViews
 
             questionViewDelegate.SetInstructionText(instructionText);
             IsDrawModeVisible = DrawMode;
-            IsMultiModeVisible = !DrawMode;
+            // a word written in kana only (the N5 course has many) has no kanji to pick: the kana was the answer
+            IsMultiModeVisible = !DrawMode && KanaHelper.StringWithoutKanas(w.KJ) != "";
             if (IsMultiModeVisible)
                 IsMultiPickerEnabled = true;
+            else if (!DrawMode)
+                DrawViewDone.Execute(null);
         }
 
         protected override void LoadOptionsFireAndForget()
