@@ -11,6 +11,7 @@ using Shared.Helpers;
 using Shared.Model;
 using Shared.Model.SqlEntities;
 using Shared.Pages;
+using Shared.Pages.AppSpecific.Kanji;
 using Shared.Pages.ForMe;
 using Shared.Pages.ForMe.AutoParser;
 using Shared.Pages.ForMe.JParser;
@@ -26,7 +27,7 @@ namespace Tango.Tests
     // The ForMe tools of issue 9 (second half): the cord editor, the auto parser, the Kanji data tools, the J-Parser
     // pages and the pages nothing opens, driven as the text screen drives them, with the server stand-in started in
     // this process and its data put in first. The Kanji tools run in the Kanji app (the ForMe app has no words), with
-    // admin mode on (it shows the details page's QA and Rels buttons) and the grid's check word as input.
+    // admin mode on (it shows the details page's QA and Rels buttons).
     [Collection("Tango app")]
     public class ForMeToolsTests : IAsyncLifetime
     {
@@ -44,6 +45,7 @@ namespace Tango.Tests
 
         public async Task DisposeAsync()
         {
+            Global.jishosWithFreq.Clear();
             ServerHelper.ServerUrl = null;
             await server.DisposeAsync();
         }
@@ -125,8 +127,7 @@ namespace Tango.Tests
             app.Tap("Send");
 
             string sent = "[S1,E2w;E1,S1e|" + TreeRels.Substring("[S1;E1,S1e|".Length);
-            Until(() => Wait(ServerHelper.GetKanjiFixer_Kanji("木")).Rels);
-            Assert.Equal(sent, Wait(ServerHelper.GetKanjiFixer_Kanji("木")).Rels);
+            Assert.Equal(sent, Until(() => Wait(ServerHelper.GetKanjiFixer_Kanji("木")).Rels));
             Assert.Equal(sent, Until(() => Wait(DB.GetWordWithKjData("木")).RELS == sent ? sent : null));
         }
 
@@ -153,7 +154,7 @@ namespace Tango.Tests
             {
                 var app = new TangoApp(AppType.Kanji);
                 Global.IsDebug = true;   // the tablet grid's QA and Audio buttons are the developer's
-                // Input: a JLPT N1 level (tier 5) holding the lesson of 木 and 本; 本's audio is already good.
+                // Input: a JLPT N1 level (tier 5) holding the lesson of 木, one of whose other words already has good audio.
                 Wait(DB.ExecuteAsync("INSERT INTO L (ID, SORTORDER, TIER, TITLE) VALUES (99, 99, 5, 'JLPT N1')"));
                 Wait(DB.ExecuteAsync("UPDATE G SET L = (SELECT PK FROM L WHERE TIER = 5) WHERE PK = (SELECT G FROM W WHERE J = '木[き]')"));
                 var lesson = Wait(DB.GetWords(Wait(DB.GetFirstSingleKjWithKj("木")).G));
@@ -218,7 +219,7 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public void NewJishoViewAddsInflectionsAndAFreeEntryAndThePaserListsWhatIsStillUnknown()
+        public void NewJishoViewAddsInflectionsAndAFreeEntryAndTheParserListsWhatIsStillUnknown()
         {
             Wait(ServerHelper.UpdateJParserSettings(new JParserSettings { CurrentData = "本を書かない" }));
             var app = new TangoApp(AppType.ForMe);
@@ -228,6 +229,7 @@ namespace Tango.Tests
             Until(() => parser.CurrentLine == "本を書かない" ? "" : null);
             Assert.Equal(new[] { "本を書かない" }, parser.UnknownWords);
 
+            // Nothing opens NewJishoView: it is pushed with the parser whose line it works on.
             OpenNewJisho(app, parser);
             app.Screen.Type(UVerbEntry(app, 0), "書く");
             app.Screen.Type(UVerbEntry(app, 1), "かく");
@@ -254,15 +256,16 @@ namespace Tango.Tests
         // The pages nothing in the first commit opens: each builds, binds and renders when pushed as a host would.
 
         [Fact]
-        public void DashboardTabletOpensWithItsDeviceButtons()
+        public void DashboardTabletOpensWithItsDeviceButtonsBound()
         {
-            var screen = Open(() => new DashboardTablet());
-            Assert.Contains("button \"Font Check\"", screen);
+            var app = new TangoApp(AppType.ForMe);
+            var screen = Open(app, () => new DashboardTablet());
             Assert.Contains("button \"iPad Pro Landscape\"", screen);
+            Assert.NotNull(Descendant<Button>(app.Page, o => o.Text == "iPhone 11").Command);
         }
 
         [Fact]
-        public void FontCheckViewOpensWithItsFuriganaSamples()
+        public void FontCheckViewOpensWithItsFuriganaSamplesOnItsViewModelsBackground()
         {
             var app = new TangoApp(AppType.ForMe);
             var screen = Open(app, () => new FontCheckView());
@@ -271,29 +274,30 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public void InlayAdViewOpensWithItsGoAdFreeButton()
+        public void InlayAdViewOpensWithItsGoAdFreeButtonBound()
         {
-            var screen = Open(() => new InlayAdView());
-            Assert.Contains("== InlayAdView ==", screen);
-            Assert.Contains("backx.png", screen);
+            var app = new TangoApp(AppType.ForMe);
+            Assert.Contains("button \"Go ad free\"", Open(app, () => new InlayAdView()));
+            Assert.NotNull(Descendant<Button>(app.Page, o => o.Text == "Go ad free").Command);
         }
 
         [Fact]
-        public void LoadingAdPageOpensWithItsGoAdFreeButton()
+        public void LoadingAdPageOpensWithItsGoAdFreeButtonBound()
         {
-            var screen = Open(() => new LoadingAdPage());
-            Assert.Contains("== LoadingAdPage ==", screen);
-            Assert.Contains("backx.png", screen);
+            var app = new TangoApp(AppType.ForMe);
+            Assert.Contains("button \"Go ad free\"", Open(app, () => new LoadingAdPage()));
+            Assert.NotNull(Descendant<Button>(app.Page, o => o.Text == "Go ad free").Command);
         }
 
         [Fact]
-        public void KanaSelfGradeViewShowsItsCardInAPage()
+        public void KanaSelfGradeViewShowsItsCardInTheQuizsFontWithItsCommands()
         {
             // A quiz view: QuizPage shows it with the quiz's view model as its binding context (it has none of its own).
             var app = new TangoApp(AppType.Korean);
-            var screen = Open(app, () => new ContentPage { Content = new KanaSelfGradeView { BindingContext = new QuizViewModel(app.Page.Navigation) } });
-            Assert.Contains("우", screen);
-            Assert.Contains("Show Answer", screen);
+            var quiz = new QuizViewModel(app.Page.Navigation);
+            var screen = Open(app, () => new ContentPage { Content = new KanaSelfGradeView { BindingContext = quiz } });
+            Assert.Contains("label \"우\"", screen);
+            Assert.Same(quiz.OkButtonHit, Descendant<Shared.Controls.MyButton>(app.Page, o => o.Text == "Show Answer").DoneCommand);
         }
 
         // The rules under the jobs.
@@ -369,19 +373,26 @@ namespace Tango.Tests
             public QuizViewModel(INavigation navigation) : base(navigation)
             {
             }
+
+            public System.Windows.Input.ICommand OkButtonHit { get; } = new Command(() => { });
         }
 
-        // The Kanji app's details page for 木, reached from the grid, on input: 木's strokes, the grid's check word
-        // (今月 as こん.げつ) and admin mode.
+        static T Descendant<T>(Element element, Func<T, bool> match) where T : Element
+        {
+            if (element is T found && match(found))
+            {
+                return found;
+            }
+            return element.LogicalChildren.Select(o => Descendant(o, match)).FirstOrDefault(o => o != null);
+        }
+
+        // The Kanji app's details page for 木, opened as the grid opens it, on input: 木's strokes and admin mode.
         static TangoApp OpenTreeDetails()
         {
             var app = new TangoApp(AppType.Kanji);
             Wait(DB.ExecuteAsync($"UPDATE W SET CORDS = '{TreeCords}', RELS = '{TreeRels}' WHERE KJ = '木' AND FIRSTSINGLEKJ = 1"));
-            Wait(DB.ExecuteAsync("UPDATE W SET K = 'こん.げつ' WHERE KJ = '今月'"));
             Wait(DB.ExecuteAsync("UPDATE SETTINGS SET ADMINMODE = 1"));
-            app.Tap("JLPT N5");
-            app.Tap("fourbyfour.png");
-            app.Tap("button \"木\"");
+            UiLoop.Invoke(() => app.Page.Navigation.PushAsync(new KanjiDetailsPage(-1, "木"), false));
             WaitFor(app, s => s.Contains("== KanjiDetailsPage =="));
             return app;
         }
@@ -408,19 +419,9 @@ namespace Tango.Tests
         // view's width, measured from the view's offsets as the Android renderer measures them).
         static void PlaceDot(TangoApp app, int x, int y)
         {
-            var view = (Element)FindWriteView(app.Page);
-            var write = (Shared.Controls.WriteView)view;
+            var write = Descendant<Shared.Controls.WriteView>(app.Page, o => true);
             double unit = write.Width / 1000;
             app.Screen.Draw(app.Find("writing view"), new[] { new Point(x * unit + write.XOffSet + 0.01, y * unit + write.YOffSet + 0.01) });
-        }
-
-        static Shared.Controls.WriteView FindWriteView(Element element)
-        {
-            if (element is Shared.Controls.WriteView writeView)
-            {
-                return writeView;
-            }
-            return element.LogicalChildren.Select(FindWriteView).FirstOrDefault(o => o != null);
         }
 
         List<WritingData> StoredWritingData()

@@ -31,7 +31,7 @@ namespace Shared.Platforms.Android
 
 		public void PlayEnglish(string text,int genderInt)
 		{
-			Task.Run(() => audioFinished?.Invoke(this, new EventArgs())); // no English voice here: it ends at once, as PlayMp3 ends
+			Task.Delay(100).ContinueWith(t => audioFinished?.Invoke(this, new EventArgs())); // no English voice here: it ends after a moment, as PlayMp3 ends
 		}
 
 		public event EventHandler<System.EventArgs>? audioFinished;
