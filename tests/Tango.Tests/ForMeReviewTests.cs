@@ -78,7 +78,7 @@ namespace Tango.Tests
             Assert.Contains("\"TITLE\" \"DETAIL\"", again.Render());
             Assert.Equal(4, Wait(DB.GetProgs()).Count);
             again.Tap("(LevelViewRow)");
-            Assert.Contains("label \"DESC\"", WaitFor(again, s => s.Contains("== LevelDescriptionView ==")));
+            Assert.Contains("label \"DESC\"", again.WaitFor(s => s.Contains("== LevelDescriptionView ==")));
         }
 
         [Fact]
@@ -91,20 +91,20 @@ namespace Tango.Tests
             using var audio = new AudioLines();
 
             app.Tap("button \"Review\"");
-            var asked = WaitFor(app, s => s.Contains("button \"Show\""));
+            var asked = app.WaitFor(s => s.Contains("button \"Show\""));
             Assert.Contains("label \"pastDue: = 1\"", asked);
             Assert.Contains("label \"drink water\"", asked);
             app.Tap("button \"Show\"");
-            Assert.Contains("label \"水を飲む\"", WaitFor(app, s => s.Contains("button \"30m\"")));
+            Assert.Contains("label \"水を飲む\"", app.WaitFor(s => s.Contains("button \"30m\"")));
             Assert.Equal(new[] { "s1.mp3_F.mp3" }, audio.Files);
 
             app.Tap("button \"30m\"");
             Assert.InRange(MinutesToNextReview(2), 29.9, 37.6);
-            Assert.Contains("label \"to eat\"", WaitFor(app, s => s.Contains("notLearned: 3")));
+            Assert.Contains("label \"to eat\"", app.WaitFor(s => s.Contains("notLearned: 3")));
 
             // Every second question syncs: the grade reaches the server.
             app.Tap("button \"Show\"");
-            WaitFor(app, s => s.Contains("button \"3x\""));
+            app.WaitFor(s => s.Contains("button \"3x\""));
             app.Tap("button \"3x\"");
             var row = Until(() => Wait(ServerHelper.SyncProgress(userId, new ProgSync { Progs = new List<ProgSyncRow>() }))?.Progs
                 .FirstOrDefault(o => o.CLOUDUNID == "水を飲む|みずをのむ" && o.ETOK_LEVEL == 1));
@@ -205,7 +205,7 @@ namespace Tango.Tests
             Post("comments", new Comment { addr = "you@example.com", msg = "Level 2 is locked", appID = "Kanji" });
 
             app.Tap("button \"Cm\"");
-            var list = WaitFor(app, s => s.Contains("== CommentsList =="));
+            var list = app.WaitFor(s => s.Contains("== CommentsList =="));
             Assert.Matches("Kanji.*you@example.com\\\\n\\\\nLevel 2 is locked.*Korean.*me@example.com\\\\n\\\\nThe audio is too quiet", list);
         }
 
@@ -285,20 +285,6 @@ namespace Tango.Tests
 
         static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
 
-        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 10000)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var screen = app.Render();
-                if (condition(screen))
-                {
-                    return screen;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
-                Thread.Sleep(50);
-            }
-        }
 
         static T Until<T>(Func<T> answer, int timeoutMs = 10000, Func<string> explain = null) where T : class
         {

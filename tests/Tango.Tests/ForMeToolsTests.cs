@@ -56,7 +56,7 @@ namespace Tango.Tests
             Wait(ServerHelper.UpdateWritingData(new WritingData { j = "十" }));
             var app = new TangoApp(AppType.ForMe);
             app.Tap("button \"C\"");
-            WaitFor(app, s => s.Contains("entry \"十\"") && s.Contains("writing view"));
+            app.WaitFor(s => s.Contains("entry \"十\"") && s.Contains("writing view"));
 
             // Each draw places the selected dot; N moves on to the stroke's end, then to a new stroke.
             PlaceDot(app, 150, 450);
@@ -79,12 +79,12 @@ namespace Tango.Tests
             Wait(ServerHelper.UpdateAutoParserSettings(new AutoParserSettings { CurrentTitle = "Old", CurrentData = "古い" }));
             var app = new TangoApp(AppType.ForMe);
             app.Tap("Auto Parser");
-            WaitFor(app, s => s.Contains("entry \"Old\"") && s.Contains("editor \"古い\""));
+            app.WaitFor(s => s.Contains("entry \"Old\"") && s.Contains("editor \"古い\""));
 
             app.Screen.Type(app.Find("entry"), "News 1");
             app.Screen.Type(app.Find("editor"), "今日は雨が降る。");
             app.Tap("Update");
-            WaitFor(app, s => s.Contains("== LevelSelectPage =="));
+            app.WaitFor(s => s.Contains("== LevelSelectPage =="));
             var saved = Wait(ServerHelper.GetAutoParserSettings());
             Assert.Equal(("News 1", "今日は雨が降る。", "今日は雨が降る。"), (saved.CurrentTitle, saved.CurrentData, saved.OriginalData));
         }
@@ -95,23 +95,23 @@ namespace Tango.Tests
             Wait(ServerHelper.UpdateKanjiFixer_Kanji(new KanjiFixer_Kanji { Kj = "木", Ons = "モク", Kuns = "き", StrokeOrderVerified = 1 }));
             var app = OpenTreeDetails();
             app.Tap("button \"QA\"");
-            WaitFor(app, s => s.Contains("== KanjiQAView ==") && s.Contains("[x]"));
+            app.WaitFor(s => s.Contains("== KanjiQAView ==") && s.Contains("[x]"));
             Assert.Contains("label \"Stroke order:\"\n[12] check box [x]\n[13] label \"Rels:\"\n[14] check box [ ]", app.Render());
 
             app.Screen.Tap(FindAfter(app, "label \"Rels:\"", "check box"));
             Until(() => Wait(ServerHelper.GetKanjiFixer_Kanji("木")).RelsVerified == 1 ? "" : null);
             app.Tap("button \"QA\"");
-            var qa = WaitFor(app, s => s.Contains("No rels data"));
+            var qa = app.WaitFor(s => s.Contains("No rels data"));
             Assert.Contains("label \"No rels data\\nlevels not verified\\nwriting not verified\\n\"", qa);
             Assert.Contains("木 - male audio not verified", qa);
 
             app.Tap("Words");
-            WaitFor(app, s => s.Contains("row \"木[き]\" \"tree\""));
+            app.WaitFor(s => s.Contains("row \"木[き]\" \"tree\""));
             app.Tap("Linker");
-            WaitFor(app, s => s.Contains("== TangoToJishoLinkerPage ==") && s.Contains("row \"木  き  tree\""));
+            app.WaitFor(s => s.Contains("== TangoToJishoLinkerPage ==") && s.Contains("row \"木  き  tree\""));
             app.Screen.Back();
             app.Tap("button \"Rels\"");
-            WaitFor(app, s => s.Contains("== KanjiRelFixer ==") && s.Contains("S1: "));
+            app.WaitFor(s => s.Contains("== KanjiRelFixer ==") && s.Contains("S1: "));
         }
 
         [Fact]
@@ -119,11 +119,11 @@ namespace Tango.Tests
         {
             var app = OpenTreeDetails();
             app.Tap("button \"Rels\"");
-            WaitFor(app, s => s.Contains("label \"S1: \\n\\nE1: S1e \""));
+            app.WaitFor(s => s.Contains("label \"S1: \\n\\nE1: S1e \""));
 
             app.Screen.Type(app.Find("entry \"\""), "E2w");
             app.Tap("Add");
-            WaitFor(app, s => s.Contains("label \"S1: E2w \\n\\nE1: S1e \""));
+            app.WaitFor(s => s.Contains("label \"S1: E2w \\n\\nE1: S1e \""));
             app.Tap("Send");
 
             string sent = "[S1,E2w;E1,S1e|" + TreeRels.Substring("[S1;E1,S1e|".Length);
@@ -137,12 +137,12 @@ namespace Tango.Tests
             Wait(ServerHelper.AddKanjiFixer_Jisho(new KanjiFixer_Jisho { JishoId = -1, Kj_BBSV = "木", K_BBSV = "き", MyAdd_Eng = "tree; wood" }));
             var app = OpenTreeDetails();
             app.Tap("button \"QA\"");
-            WaitFor(app, s => s.Contains("== KanjiQAView =="));
+            app.WaitFor(s => s.Contains("== KanjiQAView =="));
             app.Tap("Linker");
-            WaitFor(app, s => s.Contains("row \"木  き  tree\""));
+            app.WaitFor(s => s.Contains("row \"木  き  tree\""));
 
             app.Tap("row \"木  き  tree\"");
-            var screen = WaitFor(app, s => s.Contains("gloss: tree; wood"));
+            var screen = app.WaitFor(s => s.Contains("gloss: tree; wood"));
             Assert.DoesNotContain("gloss", screen.Substring(0, screen.IndexOf("row \"木  き  tree\"")));
         }
 
@@ -165,12 +165,12 @@ namespace Tango.Tests
                 app.Tap("JLPT N5");
                 app.Tap("fourbyfour.png");
                 app.Tap("button \"Audio\"");
-                var list = WaitFor(app, s => s.Contains("row \"木[き]\" \"き\"\n"));
+                var list = app.WaitFor(s => s.Contains("row \"木[き]\" \"き\"\n"));
                 Assert.Contains($"label \"{lesson.Count - 1}\"", list);
                 Assert.DoesNotContain($"row \"{good.J}\"", list);
 
                 app.Screen.Tap(Find(list, "row \"木[き]\"", "button \"Good\""));
-                var graded = WaitFor(app, s => s.Contains($"label \"{lesson.Count - 2}\""));
+                var graded = app.WaitFor(s => s.Contains($"label \"{lesson.Count - 2}\""));
                 Assert.Contains("row \"木[き]\" \"き\" \"Good\"\n", graded);
                 var qas = Wait(ServerHelper.GetQAForWord("木[き]"));
                 Assert.Equal(new[] { "FemaleAudio good", "MaleAudio good" }, qas.Select(o => $"{o.QAType} {o.Data1}").OrderBy(o => o));
@@ -188,9 +188,9 @@ namespace Tango.Tests
             Wait(ServerHelper.AddOrUpdateWordQA(new KanjiFixer_WordQA { Word = "木[き]", QAType = KanjiQAHelper.FemaleAudioQAType, Data1 = "need" }));
             var app = OpenTreeDetails();
             app.Tap("button \"QA\"");
-            WaitFor(app, s => s.Contains("== KanjiQAView =="));
+            app.WaitFor(s => s.Contains("== KanjiQAView =="));
             app.Tap("Words");
-            var row = WaitFor(app, s => s.Contains("button \"Female\"") && s.Contains("[x]"));
+            var row = app.WaitFor(s => s.Contains("button \"Female\"") && s.Contains("[x]"));
             Assert.Contains("button \"Female\"\n    [29] check box [ ]\n    [30] check box [x]", row);
 
             app.Screen.Tap(26);   // Male: Good
@@ -208,12 +208,12 @@ namespace Tango.Tests
             var app = new TangoApp(AppType.ForMe);
             // No XAML binds JParserButtonHit: run it as a bound button would.
             UiLoop.Invoke(() => ((LevelSelectViewModel)app.Page.BindingContext).JParserButtonHit.Execute(null));
-            WaitFor(app, s => s.Contains("entry \"Old\"") && s.Contains("editor \"古い\""));
+            app.WaitFor(s => s.Contains("entry \"Old\"") && s.Contains("editor \"古い\""));
 
             app.Screen.Type(app.Find("entry"), "Letter");
             app.Screen.Type(app.Find("editor"), "本を読む");
             app.Tap("Update");
-            WaitFor(app, s => s.Contains("== LevelSelectPage =="));
+            app.WaitFor(s => s.Contains("== LevelSelectPage =="));
             var saved = Wait(ServerHelper.GetJParserSettings());
             Assert.Equal(("Letter", "本を読む"), (saved.CurrentTitle, saved.CurrentData));
         }
@@ -237,7 +237,7 @@ namespace Tango.Tests
             Assert.Contains("== NewJishoView ==", app.Render());
             app.Screen.Type(FindAfter(app, "label \"eng:\"", "entry"), "write");
             app.Tap("button \"Add\"");
-            WaitFor(app, s => s.Contains("== LevelSelectPage =="));
+            app.WaitFor(s => s.Contains("== LevelSelectPage =="));
             var negative = Wait(ServerHelper.GetKanjiFixer_Jisho("書かない"));
             Assert.Equal(("かかない", "書く - write - Inf Neg"), (negative.K_BBSV, negative.MyAdd_Eng));
             Assert.Equal("書いて", Wait(ServerHelper.GetKanjiFixer_Jisho("書いて"))?.Kj_BBSV);
@@ -248,7 +248,7 @@ namespace Tango.Tests
             app.Screen.Type(FindAfter(app, "label \"K:\"", "entry"), "ほん");
             app.Screen.Type(FindAfter(app, "label \"Eng:\"", "entry"), "book");
             app.Tap("Add Vocab");
-            WaitFor(app, s => s.Contains("== LevelSelectPage =="));
+            app.WaitFor(s => s.Contains("== LevelSelectPage =="));
             Assert.Equal("book", Wait(ServerHelper.GetKanjiFixer_Jisho("本")).MyAdd_Eng);
             Assert.Equal(new[] { "を" }, parser.UnknownWords);
         }
@@ -393,14 +393,14 @@ namespace Tango.Tests
             Wait(DB.ExecuteAsync($"UPDATE W SET CORDS = '{TreeCords}', RELS = '{TreeRels}' WHERE KJ = '木' AND FIRSTSINGLEKJ = 1"));
             Wait(DB.ExecuteAsync("UPDATE SETTINGS SET ADMINMODE = 1"));
             UiLoop.Invoke(() => app.Page.Navigation.PushAsync(new KanjiDetailsPage(-1, "木"), false));
-            WaitFor(app, s => s.Contains("== KanjiDetailsPage =="));
+            app.WaitFor(s => s.Contains("== KanjiDetailsPage =="));
             return app;
         }
 
         static void OpenNewJisho(TangoApp app, JParserViewModel parser)
         {
             UiLoop.Invoke(() => app.Page.Navigation.PushAsync(new NewJishoView(parser)));
-            WaitFor(app, s => s.Contains("== NewJishoView =="));
+            app.WaitFor(s => s.Contains("== NewJishoView =="));
         }
 
         // The kanji (0) or kana (1) entry of the u-verb line.
@@ -448,20 +448,6 @@ namespace Tango.Tests
 
         static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
 
-        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 10000)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var screen = app.Render();
-                if (condition(screen))
-                {
-                    return screen;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
-                Thread.Sleep(50);
-            }
-        }
 
         static T Until<T>(Func<T> answer, int timeoutMs = 10000) where T : class
         {

@@ -46,18 +46,18 @@ namespace Tango.Tests
             var app = new TangoApp(AppType.Kanji, first.DataFolder);
 
             app.Tap("JLPT N5");
-            var screen = WaitFor(app, s => s.Contains("Ready To Learn!"));
+            var screen = app.WaitFor(s => s.Contains("Ready To Learn!"));
             Assert.IsType<LessonSelectPage>(app.Page);
             Assert.Contains("row \"休\" \"Lesson 1\" \"わたし, です, さん\" \"Ready To Learn!\"", screen);
             Assert.Contains("row \"聞\" \"Lesson 59\"", screen);
             app.Tap("backx.png");
 
             app.Tap("JLPT N4");
-            screen = WaitFor(app, s => s.Contains("N4 Part 2"));
+            screen = app.WaitFor(s => s.Contains("N4 Part 2"));
             Assert.IsType<SubLevelSelectPage>(app.Page);
             Assert.Contains("row \"春\" \"N4 Part 1\" \"Seasons\"", screen);
             app.Tap("N4 Part 1");
-            screen = WaitFor(app, s => s.Contains("Ready To Learn!"));
+            screen = app.WaitFor(s => s.Contains("Ready To Learn!"));
             Assert.IsType<LessonSelectPage>(app.Page);
             Assert.Contains("row \"春\" \"Lesson 1\" \"春, 夏\" \"Ready To Learn!\"", screen);
         }
@@ -80,11 +80,11 @@ namespace Tango.Tests
             while (WaitForQuestion(app) is View question)
             {
                 views.Add(question.GetType());
-                if (question is KanjiShowView && WaitFor(app, s => s.Contains("label \"")).Contains("label \"先\"") && !asked.Contains("先生"))
+                if (question is KanjiShowView && app.WaitFor(s => s.Contains("label \"")).Contains("label \"先\"") && !asked.Contains("先生"))
                 {
                     // The readings buttons of the word shown open the kanji's details.
                     app.Tap("label \"先\"");
-                    var details = WaitFor(app, s => s.Contains("\"teacher\""));
+                    var details = app.WaitFor(s => s.Contains("\"teacher\""));
                     Assert.IsType<KanjiDetailsPage>(app.Page);
                     Assert.Contains("label \"先\"", details);
                     app.Screen.Back();
@@ -98,7 +98,7 @@ namespace Tango.Tests
             Assert.True(wrongGiven);
             Assert.Equal(new[] { ("先生", 4), ("一", 3) }, words.Select(w => (w.KJ, asked.Count(o => o == w.KJ))));
             Assert.Equal(new[] { typeof(KanjiShowView), typeof(KjDrawView), typeof(KjWideButtonView) }.OrderBy(t => t.Name), views.OrderBy(t => t.Name));
-            WaitFor(app, s => s.Contains("row \"先\" \"Lesson 60\" \"mine\" \"Learned\""));
+            app.WaitFor(s => s.Contains("row \"先\" \"Lesson 60\" \"mine\" \"Learned\""));
             foreach (var w in words)
             {
                 var prog = DB.GetProg(w.PROG).GetAwaiter().GetResult();
@@ -123,11 +123,11 @@ namespace Tango.Tests
             {
                 var question = WaitForQuestion(app);
                 Assert.IsType<KoreanShowView>(question);
-                WaitFor(app, s => s.Contains($"label \"{eng}\""));
+                app.WaitFor(s => s.Contains($"label \"{eng}\""));
                 TapWhenShown(app, "label \"OK\"");
                 WaitForNext(app, question);
             }
-            WaitFor(app, s => s.Contains("row \"曖\" \"N1 Lesson\""));
+            app.WaitFor(s => s.Contains("row \"曖\" \"N1 Lesson\""));
             Assert.IsType<LessonSelectPage>(app.Page);
         }
 
@@ -138,7 +138,7 @@ namespace Tango.Tests
             Learn(6);
             app.Tap("JLPT N5");
             TapWhenShown(app, "fourbyfour.png");
-            WaitFor(app, s => s.Contains("row \"JLPT N1\"") && s.Contains("button \"一\""));
+            app.WaitFor(s => s.Contains("row \"JLPT N1\"") && s.Contains("button \"一\""));
             Assert.IsType<KanjiGridPage>(app.Page);
             var rows = ((KanjiGridPageViewModel)app.Page.BindingContext).RowDatas;
             Assert.Equal(new[] { "JLPT N5", "JLPT N4", "JLPT N3", "JLPT N2", "JLPT N1" }, rows.Where(r => r.IsTitleVisible).Select(r => r.Title));
@@ -150,18 +150,18 @@ namespace Tango.Tests
             foreach (var (search, found) in new[] { ("dog", "犬"), ("犬", "犬"), ("いぬ", "犬"), ("zzz", "") })
             {
                 app.Screen.Type(app.Find("entry"), search);
-                WaitFor(app, s => s.Contains("row \"JLPT N1\"") && string.Concat(Kanji(s)) == found);
+                app.WaitFor(s => s.Contains("row \"JLPT N1\"") && string.Concat(Kanji(s)) == found);
             }
 
             // Details open only when the word 今月/こん.げつ is in the database.
             app.Screen.Type(app.Find("entry"), "one");
-            WaitFor(app, s => Kanji(s).SequenceEqual(new[] { "一" }));
+            app.WaitFor(s => Kanji(s).SequenceEqual(new[] { "一" }));
             app.Tap("button \"一\"");
             Thread.Sleep(300);
             Assert.IsType<KanjiGridPage>(app.Page);
             Sql("INSERT INTO W(G, SORTORDER, J, KJ, K, ENG) VALUES(0, 0, '今月[こん.げつ]', '今月', 'こん.げつ', 'this month')");
             app.Tap("button \"一\"");
-            WaitFor(app, s => s.Contains("== KanjiDetailsPage =="));
+            app.WaitFor(s => s.Contains("== KanjiDetailsPage =="));
         }
 
         [Fact]
@@ -174,7 +174,7 @@ namespace Tango.Tests
             {
                 app.Tap("JLPT N5");
                 TapWhenShown(app, "Custom Review");
-                var screen = WaitFor(app, s => s.Contains("button \"先\""));
+                var screen = app.WaitFor(s => s.Contains("button \"先\""));
                 // Only the learned kanji, to choose from.
                 Assert.IsType<KanjiTabletGridPage>(app.Page);
                 Assert.DoesNotContain("button \"犬\"", screen);
@@ -204,7 +204,7 @@ namespace Tango.Tests
             app.Tap("JLPT N5");
             TapWhenShown(app, "fourbyfour.png");
             TapWhenShown(app, "button \"一\"");
-            var screen = WaitFor(app, s => s.Contains("marks") && s.Contains("\"alone\""));
+            var screen = app.WaitFor(s => s.Contains("marks") && s.Contains("\"alone\""));
             Assert.IsType<KanjiDetailsPage>(app.Page);
             Assert.Contains("label \"一\"", screen);
             var rows = ((KanjiDetailsViewModel)app.Page.BindingContext).RowDatas;
@@ -219,7 +219,7 @@ namespace Tango.Tests
             DrawStroke(app, OneStroke);
             Assert.Contains("writing view 277x277 offset 67,0 (disabled)", app.Render());
             app.Tap("button \"Reset\"");
-            screen = WaitFor(app, s => s.Contains("marks"));
+            screen = app.WaitFor(s => s.Contains("marks"));
             Assert.DoesNotContain("(disabled)", screen);
             DrawStroke(app, OneStroke);
             Assert.Contains("(disabled)", app.Render());
@@ -414,38 +414,24 @@ namespace Tango.Tests
             DB.UpdateAsync(prog).GetAwaiter().GetResult();
         }
 
-        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 20000)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var screen = app.Render();
-                if (condition(screen))
-                {
-                    return screen;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
-                Thread.Sleep(50);
-            }
-        }
 
         static View CurrentQuestion(TangoApp app) => (app.Page?.BindingContext as QuizPageViewModel)?.QuestionAnswerView;
 
         // The question on the quiz page, or null when the quiz has closed.
         static View WaitForQuestion(TangoApp app)
         {
-            WaitFor(app, s => !(app.Page is QuizPage) || CurrentQuestion(app) != null);
+            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != null);
             return CurrentQuestion(app);
         }
 
         static void WaitForNext(TangoApp app, View answered)
         {
-            WaitFor(app, s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
+            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
         }
 
         static void TapWhenShown(TangoApp app, string text)
         {
-            WaitFor(app, s => s.Contains(text));
+            app.WaitFor(s => s.Contains(text));
             app.Tap(text);
         }
 

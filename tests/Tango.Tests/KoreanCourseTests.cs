@@ -40,7 +40,7 @@ namespace Tango.Tests
             MakeAllDue();
 
             app.Tap("Level 1");
-            var screen = WaitFor(app, s => s.Contains("Ready To Learn!") && s.Contains("Review Past Due"));
+            var screen = app.WaitFor(s => s.Contains("Ready To Learn!") && s.Contains("Review Past Due"));
             Assert.Contains("row \"사\" \"다, 아, 자, 차\" \"Learned\" (scrolled to)", screen);
             Assert.Contains("row \"하\" \"카, 타, 파, 하\" \"Ready To Learn!\"", screen);
             Assert.Contains("row \"야\" \"야, 어, 여\"\n", screen.Replace("\r", ""));
@@ -51,7 +51,7 @@ namespace Tango.Tests
             app.Tap("backx.png");
             Global.MonetizationStrat = MonetizationStrat.Paywall;
             app.Tap("Level 1");
-            screen = WaitFor(app, s => s.Contains("Locked"));
+            screen = app.WaitFor(s => s.Contains("Locked"));
             Assert.Contains("row \"기\" \"기, 니, 시\" \"Learned\"", screen);
             Assert.Contains("row \"라\" \"라, 마, 바\" \"Locked\"", screen);
         }
@@ -72,7 +72,7 @@ namespace Tango.Tests
             while (true)
             {
                 var answered = view;
-                var screen = WaitFor(app, s => !(app.Page is QuizPage) || (CurrentQuestion(app) ?? answered) != answered);
+                var screen = app.WaitFor(s => !(app.Page is QuizPage) || (CurrentQuestion(app) ?? answered) != answered);
                 view = CurrentQuestion(app);
                 if (!(app.Page is QuizPage))
                 {
@@ -118,7 +118,7 @@ namespace Tango.Tests
             Assert.Equal(new[] { "가 keyboard", "나 keyboard", "사 keyboard" }, asked.Where(a => a.EndsWith("keyboard")));
             Assert.Equal("사 keyboard", asked.Last());
             Assert.True(refusedKey);
-            var list = WaitFor(app, s => s.Contains("Learned"));
+            var list = app.WaitFor(s => s.Contains("Learned"));
             Assert.Contains("row \"가\" \"가, 나, 사\" \"Learned\"", list);
             Assert.Contains("row \"기\" \"기, 니, 시\" \"Ready To Learn!\"", list);
             Assert.Equal(1, DB.GetSettings().FIRSTLESSONCOMPLETED);
@@ -137,7 +137,7 @@ namespace Tango.Tests
             var app = Start("UPDATE SETTINGS SET LVLDESCSHOWNCOUNT1 = 3");
             app.Tap("Level 1");
             app.Tap("\"가, 나, 사\"");
-            var screen = WaitFor(app, s => s.Contains("== HintWrapper =="));
+            var screen = app.WaitFor(s => s.Contains("== HintWrapper =="));
             Assert.Contains("label \"Writing lessons\"", screen);
             Assert.Contains("image i1_writinglessons.png", screen);
             Assert.Contains("Draw each stroke from the green to the red dots.", screen);
@@ -146,13 +146,13 @@ namespace Tango.Tests
 
             app.Tap("backx.png");
             app.Tap("bookmarkicon.png");
-            screen = WaitFor(app, s => s.Contains("row \"Vowel and consonant syllables\" \"7\""));
+            screen = app.WaitFor(s => s.Contains("row \"Vowel and consonant syllables\" \"7\""));
             Assert.Contains("== HintsListPage ==", screen);
             Assert.Equal(6, screen.Split('\n').Count(l => l.Contains("] row ")));
             Assert.Contains("[7] row \"Silent ㅇ Pronunciation\" \"3\"", screen);
 
             app.Tap("Silent ㅇ Pronunciation");
-            screen = WaitFor(app, s => s.Contains("image i3_silentchar.png"));
+            screen = app.WaitFor(s => s.Contains("image i3_silentchar.png"));
             Assert.Contains("only the vowel ㅏ is pronounced in 아", screen);
             app.Tap("button \"OK\"");
             Assert.DoesNotContain("i3_silentchar.png", app.Render());
@@ -171,7 +171,7 @@ namespace Tango.Tests
             DB.ExecuteAsync($"UPDATE PROG SET ETOK_NEXTR = {due - TimeSpan.TicksPerMinute} WHERE CLOUDUNID = 'k가'").GetAwaiter().GetResult();
 
             app.Tap("Level 1");
-            WaitFor(app, s => s.Contains("Review Past Due"));
+            app.WaitFor(s => s.Contains("Review Past Due"));
             app.Tap("Review Past Due");
             Assert.IsType<QuizPage>(app.Page);
 
@@ -198,7 +198,7 @@ namespace Tango.Tests
             }
 
             app.Tap("backx.png");
-            WaitFor(app, s => s.Contains("Review All"));
+            app.WaitFor(s => s.Contains("Review All"));
             app.Tap("Review All");
             Assert.IsType<QuizPage>(app.Page);
             var (asked, askedEToK) = AnswerReview(app, true);
@@ -213,7 +213,7 @@ namespace Tango.Tests
             app.Tap("Level 1");
             app.Tap("\"가, 나, 사\"");
             TapWhenShown(app, "button \"OK\"");
-            var screen = WaitFor(app, s => s.Contains("writing view"));
+            var screen = app.WaitFor(s => s.Contains("writing view"));
             Assert.Contains("label \"Write this character...\"", screen);
             Assert.Contains("writing view 374x374 offset 0,16 marks 67,68 61,268", screen);
             var writingView = Number(screen, "writing view");
@@ -247,7 +247,7 @@ namespace Tango.Tests
             var app = Start("UPDATE SETTINGS SET LVLDESCSHOWNCOUNT1 = 3, AUDIOSPEED = 1, VOICEGENDER = 1, HANGULETOKANSWERFORMAT = 2");
             Learn(1);
             app.Tap("Level 1");
-            WaitFor(app, s => s.Contains("Ready To Learn!"));
+            app.WaitFor(s => s.Contains("Ready To Learn!"));
 
             var played = Played(() => app.Tap("\"기, 니, 시\""));
             Assert.Contains("label \"Memorize this character...\"", app.Render());
@@ -418,39 +418,25 @@ namespace Tango.Tests
             DB.ExecuteAsync($"UPDATE PROG SET ETOK_NEXTR = {past}, KTOE_NEXTR = {past}").GetAwaiter().GetResult();
         }
 
-        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 20000)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var screen = app.Render();
-                if (condition(screen))
-                {
-                    return screen;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
-                Thread.Sleep(50);
-            }
-        }
 
         static View CurrentQuestion(TangoApp app) => (app.Page?.BindingContext as QuizPageViewModel)?.QuestionAnswerView;
 
         // The question on the quiz page, or null when the quiz has closed.
         static View WaitForQuestion(TangoApp app)
         {
-            WaitFor(app, s => !(app.Page is QuizPage) || CurrentQuestion(app) != null);
+            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != null);
             return CurrentQuestion(app);
         }
 
         // Until the quiz shows another question or closes (the next question may follow a short delay).
         static void WaitForNext(TangoApp app, View answered)
         {
-            WaitFor(app, s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
+            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
         }
 
         static void TapWhenShown(TangoApp app, string text)
         {
-            app.Screen.Tap(Number(WaitFor(app, s => s.Contains(text)), text));
+            app.Screen.Tap(Number(app.WaitFor(s => s.Contains(text)), text));
         }
 
         // The number of the first item whose line holds the text, in a screen just rendered.
@@ -510,7 +496,7 @@ namespace Tango.Tests
                 return (k, false);
             }
             var vm = (KanaFourButtonViewModel)view.BindingContext;
-            var screen = WaitFor(app, s => s.Contains($"label \"{vm.CorrectText}\""));
+            var screen = app.WaitFor(s => s.Contains($"label \"{vm.CorrectText}\""));
             if (!correctly)
             {
                 // A wrong choice is greyed out; the right one then closes the question, counted wrong.

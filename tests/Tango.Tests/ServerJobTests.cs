@@ -48,14 +48,14 @@ namespace Tango.Tests
 
             app.Screen.Type(app.Find("editor"), "The audio is too quiet");
             app.Tap("button \"Send\"");
-            WaitFor(app, s => s.Contains("== SettingsPage =="));
+            app.WaitFor(s => s.Contains("== SettingsPage =="));
             var comment = Until(() => Wait(ServerHelper.GetComments()).FirstOrDefault(o => o.addr == "me@example.com"));
             Assert.Equal("[User Comment] - The audio is too quiet - [lesson summary not set]", comment.msg);
 
             // The ForMe comments list (LevelSelect's "Cm" button).
             var forMe = Start(AppType.ForMe);
             forMe.Tap("button \"Cm\"");
-            var list = WaitFor(forMe, s => s.Contains("== CommentsList =="));
+            var list = forMe.WaitFor(s => s.Contains("== CommentsList =="));
             Assert.Contains("me@example.com\\n\\n[User Comment] - The audio is too quiet", list);
         }
 
@@ -66,14 +66,14 @@ namespace Tango.Tests
             OpenCloudBackup(a);
             Assert.Contains("Google account not connected", a.Render());
             a.Tap("Connect Google Account");
-            WaitFor(a, s => s.Contains("Data backed up to cloud"));
+            a.WaitFor(s => s.Contains("Data backed up to cloud"));
             string id = DB.GetSettings().SERVERUNIQUEID;
             Assert.Contains($"label \"{id}\"", a.Render());
 
             Learn("가", "나");
             a.Screen.Back();
             a.Tap("Cloud Backup");
-            WaitFor(a, s => s.Contains("Local: 2") && s.Contains("Server: 2"));
+            a.WaitFor(s => s.Contains("Local: 2") && s.Contains("Server: 2"));
             a.Tap("darkbackx.png");
 
             // A second device types the first one's unique ID: the progress comes down.
@@ -81,12 +81,12 @@ namespace Tango.Tests
             OpenCloudBackup(b);
             b.Screen.Type(b.Find("entry"), id);
             b.Tap("Link other device");
-            WaitFor(b, s => s.Contains("Local: 2") && s.Contains("Server: 2") && s.Contains($"label \"{id}\""));
+            b.WaitFor(s => s.Contains("Local: 2") && s.Contains("Server: 2") && s.Contains($"label \"{id}\""));
             Assert.Equal(2, Wait(DB.GetLearnedProgs()).Count);
 
             b.Tap("Reset Data");
             b.Screen.Answer(true);
-            WaitFor(b, s => s.Contains("== SettingsPage =="));
+            b.WaitFor(s => s.Contains("== SettingsPage =="));
             Assert.Empty(Wait(DB.GetLearnedProgs()));
             Assert.Equal("", DB.GetSettings().SERVERUNIQUEID);
             Assert.Null(Wait(ServerHelper.SyncProgress(id, new ProgSync())));   // the server no longer knows the user
@@ -107,7 +107,7 @@ namespace Tango.Tests
             app.Screen.Type(app.Find("entry"), id);
             app.Tap("Link other device");
             Learn("가");
-            WaitFor(app, s => s.Contains("Reset Data"));
+            app.WaitFor(s => s.Contains("Reset Data"));
             app.Tap("Reset Data");
             app.Screen.Answer(false);
             Assert.Contains("== CloudBackupPage ==", app.Render());
@@ -125,12 +125,12 @@ namespace Tango.Tests
             Wait(DB.UpdateSettingToStringValue("SERVERUNIQUEID", id));   // as connecting the account sets it
             app.Tap("Level 1");
             app.Tap("\"가, 나, 사\"");
-            WaitFor(app, s => app.Page is HintWrapper);
+            app.WaitFor(s => app.Page is HintWrapper);
             app.Screen.Back();
             string card = null;
             while (!(app.Page is LessonSelectPage))
             {
-                card = WaitFor(app, s => app.Page is LessonSelectPage || (s.Contains("label \"OK\"") && s != card));
+                card = app.WaitFor(s => app.Page is LessonSelectPage || (s.Contains("label \"OK\"") && s != card));
                 if (app.Page is QuizPage)
                 {
                     app.Tap("label \"OK\"");
@@ -159,12 +159,12 @@ namespace Tango.Tests
             app.Tap("Send Feedback");
             app.Screen.Type(app.Find("editor"), "The audio is too quiet");
             app.Tap("button \"Send\"");
-            WaitFor(app, s => s.Contains("== SettingsPage =="));
+            app.WaitFor(s => s.Contains("== SettingsPage =="));
 
             app.Tap("Cloud Backup");
             app.Screen.Type(app.Find("entry"), "12345678");
             app.Tap("Link other device");
-            WaitFor(app, s => s.Contains("Local: 0") && s.Contains("Server: 0"));
+            app.WaitFor(s => s.Contains("Local: 0") && s.Contains("Server: 0"));
             app.Tap("darkbackx.png");
         }
 
@@ -201,7 +201,7 @@ namespace Tango.Tests
             string asked = null;
             while (true)
             {
-                var screen = WaitFor(app, s => !(app.Page is QuizPage) || (s.Contains("Which of these is") && s != asked));
+                var screen = app.WaitFor(s => !(app.Page is QuizPage) || (s.Contains("Which of these is") && s != asked));
                 if (!(app.Page is QuizPage))
                 {
                     return;
@@ -217,20 +217,6 @@ namespace Tango.Tests
 
         static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
 
-        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 10000)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var screen = app.Render();
-                if (condition(screen))
-                {
-                    return screen;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
-                Thread.Sleep(50);
-            }
-        }
 
         // Background work (a sync, a comment on its way): polls until the answer is there.
         static T Until<T>(Func<T> answer, int timeoutMs = 10000) where T : class

@@ -33,7 +33,7 @@ namespace Tango.Tests
             foreach (var chart in charts)
             {
                 app.Tap(chart.Level);
-                WaitFor(app, s => s.Contains(chart.Button));
+                app.WaitFor(s => s.Contains(chart.Button));
                 app.Tap(chart.Button);
                 Assert.IsType(chart.Page, app.Page);
                 var screen = app.Render();
@@ -63,7 +63,7 @@ namespace Tango.Tests
                 app.Tap("button \"Off\"");
                 Assert.Equal(0, fontChanges);
                 app.Tap("button \"Stylized\"");
-                WaitFor(app, s => fontChanges > 0);   // raised half a second later
+                app.WaitFor(s => fontChanges > 0);   // raised half a second later
                 Assert.Equal(1, fontChanges);
             }
             finally
@@ -95,16 +95,16 @@ namespace Tango.Tests
             OpenKanjiLessons(app);
             app.Tap("\"Lesson 3\"");
             Assert.IsType<PurchasePage>(app.Page);
-            WaitFor(app, s => s.Contains("label \"Unlock for $9.99 (40% off)\""));
+            app.WaitFor(s => s.Contains("label \"Unlock for $9.99 (40% off)\""));
 
             app.Tap("Unlock for $9.99");
-            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
+            app.WaitFor(s => s.Contains("label \"There was an error with the purchasing process.\""));
             Assert.False(Global.AnyPurchasesMade());
 
-            WaitFor(app, s => s.Contains("Unlock for $9.99"), 6000);
+            app.WaitFor(s => s.Contains("Unlock for $9.99"), 6000);
             app.Tap("Restore Purchases");
-            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
-            WaitFor(app, s => s.Contains("NO, THANKS"), 6000);
+            app.WaitFor(s => s.Contains("label \"There was an error with the purchasing process.\""));
+            app.WaitFor(s => s.Contains("NO, THANKS"), 6000);
             app.Tap("NO, THANKS");
             Assert.IsType<LessonSelectPage>(app.Page);
             Assert.Contains("row \"両\" \"Lesson 3\" \"うち, おじいさん, おばあさん\" \"Locked\"", app.Render());
@@ -119,16 +119,16 @@ namespace Tango.Tests
             {
                 OpenKanjiLessons(app);
                 app.Tap("\"Lesson 3\"");
-                WaitFor(app, s => s.Contains("Unlock for $9.99"));
+                app.WaitFor(s => s.Contains("Unlock for $9.99"));
 
                 // The page's one purchase button buys the single level it was opened for.
                 InAppBillingStandIn.CompleteNextPurchase("level_one_one_time_purch");
                 app.Tap("Unlock for $9.99");
-                WaitFor(app, s => s.Contains("label \"Purchase successful!\""));
+                app.WaitFor(s => s.Contains("label \"Purchase successful!\""));
                 var settings = DB.GetSettings();
                 Assert.Equal((1, 0), (settings.PURCH1, settings.PURCH2));
 
-                WaitFor(app, s => app.Page is LessonSelectPage && !s.Contains("Locked"));
+                app.WaitFor(s => app.Page is LessonSelectPage && !s.Contains("Locked"));
                 app.Tap("\"Lesson 3\"");
                 Assert.IsType<QuizPage>(app.Page);
             }
@@ -146,19 +146,19 @@ namespace Tango.Tests
             app.Tap("gear.png");
             app.Tap("Go Premium");
             Assert.IsType<PurchWithAdsPage>(app.Page);
-            WaitFor(app, s => s.Contains("label \"Upgrade for $9.99 (40% off)\""));
+            app.WaitFor(s => s.Contains("label \"Upgrade for $9.99 (40% off)\""));
 
             app.Tap("Upgrade for $9.99");
-            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
-            WaitFor(app, s => s.Contains("Upgrade for $9.99"), 6000);
+            app.WaitFor(s => s.Contains("label \"There was an error with the purchasing process.\""));
+            app.WaitFor(s => s.Contains("Upgrade for $9.99"), 6000);
             app.Tap("Restore Purchases");
-            WaitFor(app, s => s.Contains("label \"There was an error with the purchasing process.\""));
+            app.WaitFor(s => s.Contains("label \"There was an error with the purchasing process.\""));
             Assert.False(Global.AnyPurchasesMade());
 
             app.Tap("backx.png");
             Assert.IsType<SettingsPage>(app.Page);
             app.Tap("Go Premium");
-            WaitFor(app, s => s.Contains("Upgrade for $9.99"));
+            app.WaitFor(s => s.Contains("Upgrade for $9.99"));
             app.Tap("NO, THANKS");
             Assert.IsType<SettingsPage>(app.Page);
             Assert.False(Global.AnyPurchasesMade());
@@ -179,12 +179,12 @@ namespace Tango.Tests
                 TapWhenShown(app, "button \"OK\"");   // the hint
                 AnswerShownCharacter(app);
                 AnswerShownCharacter(app);
-                var screen = WaitFor(app, s => s.Contains("== PurchWithAdsPage =="));
+                var screen = app.WaitFor(s => s.Contains("== PurchWithAdsPage =="));
                 Assert.Contains("label \"Premium is also available in the settings menu.\"", screen);
-                WaitFor(app, s => DB.GetSettings().ADSPURCHASESCREENSHOWN == 1);
+                app.WaitFor(s => DB.GetSettings().ADSPURCHASESCREENSHOWN == 1);
                 TapWhenShown(app, "NO, THANKS");
                 AnswerShownCharacter(app);
-                WaitFor(app, s => s.Contains("\"가, 나, 사\" \"Learned\""));
+                app.WaitFor(s => s.Contains("\"가, 나, 사\" \"Learned\""));
 
                 // From then on it is an ad: the interstitial, or the premium page and the interstitial after No thanks.
                 var shown = Printed(() =>
@@ -192,12 +192,12 @@ namespace Tango.Tests
                     app.Tap("\"기, 니, 시\"");
                     AnswerShownCharacter(app);
                     AnswerShownCharacter(app);
-                    var next = WaitFor(app, s => s.Contains("== PurchWithAdsPage ==") || s.Contains("Memorize this character..."));
+                    var next = app.WaitFor(s => s.Contains("== PurchWithAdsPage ==") || s.Contains("Memorize this character..."));
                     if (next.Contains("== PurchWithAdsPage =="))
                     {
                         TapWhenShown(app, "NO, THANKS");
                     }
-                    WaitFor(app, s => app.Page is QuizPage);
+                    app.WaitFor(s => app.Page is QuizPage);
                 });
                 Assert.Contains("[ad] interstitial YOUR_IOS_KOREAN_INTERSTITIAL_AD_UNIT_ID (shows nothing)", shown);
             });
@@ -218,7 +218,7 @@ namespace Tango.Tests
             var app = Start(AppType.Korean, NoLevelIntros, "MONETIZATIONTYPEINDEX = 1");
             Assert.Equal(MonetizationStrat.None, Global.MonetizationStrat);
             app.Tap("Level 1");
-            Assert.DoesNotContain("Locked", WaitFor(app, s => s.Contains("Ready To Learn!")));
+            Assert.DoesNotContain("Locked", app.WaitFor(s => s.Contains("Ready To Learn!")));
         }
 
         [Fact]
@@ -240,7 +240,7 @@ namespace Tango.Tests
                 AnswerShownCharacter(app);
             });
             Assert.Contains("[audio] AudioFiles/나_F.mp3 (not in package)", played);
-            WaitFor(app, s => s.Contains("\"가, 나, 사\" \"Learned\""));
+            app.WaitFor(s => s.Contains("\"가, 나, 사\" \"Learned\""));
         }
 
         [Fact]
@@ -256,7 +256,7 @@ namespace Tango.Tests
             TapWhenShown(app, "button \"OK\"");   // the hint
             AnswerShownCharacter(app);
             AnswerShownCharacter(app);
-            WaitFor(app, s => s.Contains("Show Answer"));
+            app.WaitFor(s => s.Contains("Show Answer"));
 
             // Writing as the E->K answer makes the first question a drawing.
             app.Tap("backx.png");
@@ -265,7 +265,7 @@ namespace Tango.Tests
             app.Tap("darkbackx.png");
             app.Tap("\"가, 나, 사\"");
             TapWhenShown(app, "button \"OK\"");   // the hint
-            WaitFor(app, s => s.Contains("writing view"));
+            app.WaitFor(s => s.Contains("writing view"));
 
             // The Kanji app has a Writing Lessons row: it picks drawing for a single-kanji word's second question.
             app = Start(AppType.Kanji);
@@ -321,7 +321,7 @@ namespace Tango.Tests
         static void OpenSettings(TangoApp app, string level)
         {
             app.Tap(level);
-            WaitFor(app, s => s.Contains("Ready To Learn!"));
+            app.WaitFor(s => s.Contains("Ready To Learn!"));
             app.Tap("gear.png");
             Assert.IsType<SettingsPage>(app.Page);
         }
@@ -329,7 +329,7 @@ namespace Tango.Tests
         static void OpenKanjiLessons(TangoApp app)
         {
             app.Tap("JLPT N5");
-            WaitFor(app, s => s.Contains("Ready To Learn!"));
+            app.WaitFor(s => s.Contains("Ready To Learn!"));
         }
 
         static List<string> KanjiLockedLessons(string settings)
@@ -343,32 +343,18 @@ namespace Tango.Tests
         // Taps OK on the "Memorize this character..." question shown, then waits for the next page or question.
         static void AnswerShownCharacter(TangoApp app)
         {
-            WaitFor(app, s => s.Contains("Memorize this character..."));
+            app.WaitFor(s => s.Contains("Memorize this character..."));
             var view = ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView;
             app.Tap("label \"OK\"");
-            WaitFor(app, s => !(app.Page is QuizPage) || ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView != view);
+            app.WaitFor(s => !(app.Page is QuizPage) || ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView != view);
         }
 
         static void TapWhenShown(TangoApp app, string text)
         {
-            WaitFor(app, s => s.Contains(text));
+            app.WaitFor(s => s.Contains(text));
             app.Tap(text);
         }
 
-        static string WaitFor(TangoApp app, Func<string, bool> condition, int timeoutMs = 10000)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var screen = app.Render();
-                if (condition(screen))
-                {
-                    return screen;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
-                Thread.Sleep(50);
-            }
-        }
 
         // The lines written to standard output while the action runs ([audio] from the player, [ad] from the ads stand-in).
         static List<string> Printed(Action action)

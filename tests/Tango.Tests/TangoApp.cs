@@ -40,5 +40,21 @@ namespace Tango.Tests
         }
 
         public void Tap(string text) => Screen.Tap(Find(text));
+
+        // Renders until the screen shows what the condition asks for (background work, timed steps).
+        public string WaitFor(Func<string, bool> condition, int timeoutMs = 20000)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (true)
+            {
+                var screen = Render();
+                if (condition(screen))
+                {
+                    return screen;
+                }
+                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the screen did not come:\n" + screen);
+                Thread.Sleep(50);
+            }
+        }
     }
 }
