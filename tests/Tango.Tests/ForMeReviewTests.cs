@@ -14,6 +14,7 @@ using Shared.Pages;
 using Shared.Server;
 using TangoServer;
 using WebModels;
+using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
@@ -280,26 +281,6 @@ namespace Tango.Tests
         }
 
         static IEnumerable<Microsoft.Maui.Controls.Element> Descendants(Microsoft.Maui.Controls.Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(Descendants));
-
-        static void Wait(Task task) => task.GetAwaiter().GetResult();
-
-        static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
-
-
-        static T Until<T>(Func<T> answer, int timeoutMs = 10000, Func<string> explain = null) where T : class
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var value = answer();
-                if (value != null)
-                {
-                    return value;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "it did not come in time " + explain?.Invoke());
-                Thread.Sleep(50);
-            }
-        }
 
         // The audio files the MediaPlayer stand-in "plays" ([audio] lines on standard output) while this is open.
         sealed class AudioLines : TextWriter, IDisposable

@@ -21,6 +21,7 @@ using Shared.Server;
 using TangoServer;
 using WebModels;
 using Point = Microsoft.Maui.Graphics.Point;
+using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
@@ -443,25 +444,5 @@ namespace Tango.Tests
         }
 
         static int FindAfter(TangoApp app, string after, string text) => Find(app.Render(), after, text);
-
-        static void Wait(Task task) => task.GetAwaiter().GetResult();
-
-        static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
-
-
-        static T Until<T>(Func<T> answer, int timeoutMs = 10000) where T : class
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var value = answer();
-                if (value != null)
-                {
-                    return value;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the answer did not come in time");
-                Thread.Sleep(50);
-            }
-        }
     }
 }

@@ -72,7 +72,7 @@ namespace Tango.Tests
                 "FROM W WHERE G = 6 AND KJ IN ('先生', '一') ORDER BY PK; UPDATE W SET ID = PK WHERE G = 200;");
             var words = DB.GetWords(200).GetAwaiter().GetResult();
             app.Tap("JLPT N5");
-            TapWhenShown(app, "\"Lesson 60\"");
+            app.TapWhenShown("\"Lesson 60\"");
 
             var asked = new List<string>();
             var views = new HashSet<Type>();
@@ -117,14 +117,14 @@ namespace Tango.Tests
                 "(100, 2, '斡旋[あっせん]', '斡旋', 'あっせん', 'mediation', 'n1b'); UPDATE W SET ID = PK WHERE G = 100;");
             var app = new TangoApp(AppType.Gram, kanji.DataFolder);
             app.Tap("JLPT N1");
-            TapWhenShown(app, "N1 Lesson");
+            app.TapWhenShown("N1 Lesson");
 
             foreach (var eng in new[] { "vague", "mediation" })
             {
                 var question = WaitForQuestion(app);
                 Assert.IsType<KoreanShowView>(question);
                 app.WaitFor(s => s.Contains($"label \"{eng}\""));
-                TapWhenShown(app, "label \"OK\"");
+                app.TapWhenShown("label \"OK\"");
                 WaitForNext(app, question);
             }
             app.WaitFor(s => s.Contains("row \"曖\" \"N1 Lesson\""));
@@ -137,7 +137,7 @@ namespace Tango.Tests
             var app = Start();
             Learn(6);
             app.Tap("JLPT N5");
-            TapWhenShown(app, "fourbyfour.png");
+            app.TapWhenShown("fourbyfour.png");
             app.WaitFor(s => s.Contains("row \"JLPT N1\"") && s.Contains("button \"一\""));
             Assert.IsType<KanjiGridPage>(app.Page);
             var rows = ((KanjiGridPageViewModel)app.Page.BindingContext).RowDatas;
@@ -173,7 +173,7 @@ namespace Tango.Tests
             try
             {
                 app.Tap("JLPT N5");
-                TapWhenShown(app, "Custom Review");
+                app.TapWhenShown("Custom Review");
                 var screen = app.WaitFor(s => s.Contains("button \"先\""));
                 // Only the learned kanji, to choose from.
                 Assert.IsType<KanjiTabletGridPage>(app.Page);
@@ -181,7 +181,7 @@ namespace Tango.Tests
                 Assert.DoesNotContain("Start Review", screen);
 
                 app.Tap("button \"先\"");
-                TapWhenShown(app, "Start Review");
+                app.TapWhenShown("Start Review");
                 var words = DB.GetAllWordsOnce().GetAwaiter().GetResult();
                 var asked = new List<string>();
                 while (WaitForQuestion(app) != null)
@@ -202,8 +202,8 @@ namespace Tango.Tests
         {
             var app = Start(StrokesForOne + "INSERT INTO W(G, SORTORDER, J, KJ, K, ENG) VALUES(0, 0, '今月[こん.げつ]', '今月', 'こん.げつ', 'this month')");
             app.Tap("JLPT N5");
-            TapWhenShown(app, "fourbyfour.png");
-            TapWhenShown(app, "button \"一\"");
+            app.TapWhenShown("fourbyfour.png");
+            app.TapWhenShown("button \"一\"");
             var screen = app.WaitFor(s => s.Contains("marks") && s.Contains("\"alone\""));
             Assert.IsType<KanjiDetailsPage>(app.Page);
             Assert.Contains("label \"一\"", screen);
@@ -236,7 +236,7 @@ namespace Tango.Tests
             SetDue(gakusei.PROG, eToK: false);
 
             app.Tap("JLPT N5");
-            TapWhenShown(app, "Review Past Due");
+            app.TapWhenShown("Review Past Due");
             var words = DB.GetAllWordsOnce().GetAwaiter().GetResult();
             var asked = new List<(string, Type, bool)>();
             while (WaitForQuestion(app) is View question)
@@ -427,12 +427,6 @@ namespace Tango.Tests
         static void WaitForNext(TangoApp app, View answered)
         {
             app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
-        }
-
-        static void TapWhenShown(TangoApp app, string text)
-        {
-            app.WaitFor(s => s.Contains(text));
-            app.Tap(text);
         }
 
         static List<(int N, string Text)> Labels(string screen) => Regex.Matches(screen, @"^\s*\[(\d+)\] label ""(.*)""\s*$", RegexOptions.Multiline)

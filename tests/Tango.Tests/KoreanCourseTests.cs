@@ -8,6 +8,7 @@ using Shared.Model.SqlEntities;
 using Shared.Pages.Quizzes;
 using Shared.Pages.Quizzes.QuizViews;
 using Point = Microsoft.Maui.Graphics.Point;
+using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
@@ -63,7 +64,7 @@ namespace Tango.Tests
             var app = Start("UPDATE SETTINGS SET LVLDESCSHOWNCOUNT1 = 3, KANAQUESTIONCOUNT = 2, AUDIOSPEED = 0, HANGULETOKANSWERFORMAT = 1, HANGULKTOEANSWERFORMAT = 0");
             app.Tap("Level 1");
             app.Tap("\"가, 나, 사\"");
-            TapWhenShown(app, "button \"OK\"");
+            app.TapWhenShown("button \"OK\"");
 
             var asked = new List<string>();
             var wrongOnce = false;
@@ -212,7 +213,7 @@ namespace Tango.Tests
             var app = Start("UPDATE SETTINGS SET LVLDESCSHOWNCOUNT1 = 3, AUDIOSPEED = 0");
             app.Tap("Level 1");
             app.Tap("\"가, 나, 사\"");
-            TapWhenShown(app, "button \"OK\"");
+            app.TapWhenShown("button \"OK\"");
             var screen = app.WaitFor(s => s.Contains("writing view"));
             Assert.Contains("label \"Write this character...\"", screen);
             Assert.Contains("writing view 374x374 offset 0,16 marks 67,68 61,268", screen);
@@ -236,7 +237,7 @@ namespace Tango.Tests
             DrawStroke(app, writingView, strokes[1]);
             DrawStroke(app, writingView, strokes[2]);
             var view = CurrentQuestion(app);
-            TapWhenShown(app, "label \"OK\"");
+            app.TapWhenShown("label \"OK\"");
             WaitForNext(app, view);
             Assert.Equal("나", ((KanaDrawViewModel)CurrentQuestion(app).BindingContext).HintChar);
         }
@@ -434,11 +435,6 @@ namespace Tango.Tests
             app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
         }
 
-        static void TapWhenShown(TangoApp app, string text)
-        {
-            app.Screen.Tap(Number(app.WaitFor(s => s.Contains(text)), text));
-        }
-
         // The number of the first item whose line holds the text, in a screen just rendered.
         static int Number(string screen, string text)
         {
@@ -490,8 +486,8 @@ namespace Tango.Tests
             if (view is SelfGradeKoreanKToEView)
             {
                 var k = Kana(((SelfGradeKoreanKToEViewModel)view.BindingContext).QuestionString);
-                TapWhenShown(app, "Show Answer");
-                TapWhenShown(app, correctly ? "Answered Correctly" : "Answered Incorrectly");
+                app.TapWhenShown("Show Answer");
+                app.TapWhenShown(correctly ? "Answered Correctly" : "Answered Incorrectly");
                 WaitForNext(app, view);
                 return (k, false);
             }
@@ -525,21 +521,7 @@ namespace Tango.Tests
         }
 
         // The [audio] lines the MediaPlayer stand-in writes while the action runs.
-        static List<string> Played(Action action)
-        {
-            var original = Console.Out;
-            var captured = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(captured));
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-            return captured.ToString().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("[audio]")).ToList();
-        }
+        static List<string> Played(Action action) => Printed(action).Where(l => l.StartsWith("[audio]")).ToList();
 
         static void AssertAbout(DateTime expected, DateTime actual)
         {

@@ -9,6 +9,7 @@ using Shared.Pages.Quizzes;
 using Shared.Server;
 using TangoServer;
 using WebModels;
+using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
@@ -210,27 +211,6 @@ namespace Tango.Tests
                 int question = labels.FindIndex(o => o.Text == "Which of these is...") + 1;
                 app.Screen.Tap(labels.Skip(question + 1).First(o => o.Text == both[labels[question].Text]).N);
                 asked = screen;
-            }
-        }
-
-        static void Wait(Task task) => task.GetAwaiter().GetResult();
-
-        static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
-
-
-        // Background work (a sync, a comment on its way): polls until the answer is there.
-        static T Until<T>(Func<T> answer, int timeoutMs = 10000) where T : class
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (true)
-            {
-                var value = answer();
-                if (value != null)
-                {
-                    return value;
-                }
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "the server did not get it in time");
-                Thread.Sleep(50);
             }
         }
     }

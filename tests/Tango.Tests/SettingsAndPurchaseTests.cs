@@ -9,6 +9,7 @@ using Shared.Pages.Charts;
 using Shared.Pages.Quizzes;
 using Shared.Pages.Settings;
 using SQLite;
+using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
@@ -176,13 +177,13 @@ namespace Tango.Tests
 
                 // The premium page comes when one character is left, once.
                 app.Tap("\"가, 나, 사\"");
-                TapWhenShown(app, "button \"OK\"");   // the hint
+                app.TapWhenShown("button \"OK\"");   // the hint
                 AnswerShownCharacter(app);
                 AnswerShownCharacter(app);
                 var screen = app.WaitFor(s => s.Contains("== PurchWithAdsPage =="));
                 Assert.Contains("label \"Premium is also available in the settings menu.\"", screen);
                 app.WaitFor(s => DB.GetSettings().ADSPURCHASESCREENSHOWN == 1);
-                TapWhenShown(app, "NO, THANKS");
+                app.TapWhenShown("NO, THANKS");
                 AnswerShownCharacter(app);
                 app.WaitFor(s => s.Contains("\"가, 나, 사\" \"Learned\""));
 
@@ -195,7 +196,7 @@ namespace Tango.Tests
                     var next = app.WaitFor(s => s.Contains("== PurchWithAdsPage ==") || s.Contains("Memorize this character..."));
                     if (next.Contains("== PurchWithAdsPage =="))
                     {
-                        TapWhenShown(app, "NO, THANKS");
+                        app.TapWhenShown("NO, THANKS");
                     }
                     app.WaitFor(s => app.Page is QuizPage);
                 });
@@ -232,7 +233,7 @@ namespace Tango.Tests
             app.Tap("darkbackx.png");
 
             app.Tap("\"가, 나, 사\"");
-            TapWhenShown(app, "button \"OK\"");   // the hint
+            app.TapWhenShown("button \"OK\"");   // the hint
             var played = Printed(() =>
             {
                 AnswerShownCharacter(app);
@@ -253,7 +254,7 @@ namespace Tango.Tests
             app.Tap("button \"Self Grade\"");
             app.Tap("darkbackx.png");
             app.Tap("\"가, 나, 사\"");
-            TapWhenShown(app, "button \"OK\"");   // the hint
+            app.TapWhenShown("button \"OK\"");   // the hint
             AnswerShownCharacter(app);
             AnswerShownCharacter(app);
             app.WaitFor(s => s.Contains("Show Answer"));
@@ -264,7 +265,7 @@ namespace Tango.Tests
             app.Tap("button \"Writing\"");
             app.Tap("darkbackx.png");
             app.Tap("\"가, 나, 사\"");
-            TapWhenShown(app, "button \"OK\"");   // the hint
+            app.TapWhenShown("button \"OK\"");   // the hint
             app.WaitFor(s => s.Contains("writing view"));
 
             // The Kanji app has a Writing Lessons row: it picks drawing for a single-kanji word's second question.
@@ -347,30 +348,6 @@ namespace Tango.Tests
             var view = ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView;
             app.Tap("label \"OK\"");
             app.WaitFor(s => !(app.Page is QuizPage) || ((QuizPageViewModel)app.Page.BindingContext).QuestionAnswerView != view);
-        }
-
-        static void TapWhenShown(TangoApp app, string text)
-        {
-            app.WaitFor(s => s.Contains(text));
-            app.Tap(text);
-        }
-
-
-        // The lines written to standard output while the action runs ([audio] from the player, [ad] from the ads stand-in).
-        static List<string> Printed(Action action)
-        {
-            var original = Console.Out;
-            var captured = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(captured));
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-            return captured.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
         }
     }
 }

@@ -56,5 +56,48 @@ namespace Tango.Tests
                 Thread.Sleep(50);
             }
         }
+
+        public void TapWhenShown(string text)
+        {
+            WaitFor(s => s.Contains(text));
+            Tap(text);
+        }
+
+        // The lines written to standard output while the action runs ([audio] from the player, [ad] from the ads stand-in).
+        public static List<string> Printed(Action action)
+        {
+            var original = Console.Out;
+            var captured = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(captured));
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+            return captured.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
+        }
+
+        public static void Wait(Task task) => task.GetAwaiter().GetResult();
+
+        public static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
+
+        // Background work (a sync, a comment on its way): polls until the answer is there.
+        public static T Until<T>(Func<T> answer, int timeoutMs = 10000, Func<string> explain = null) where T : class
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (true)
+            {
+                var value = answer();
+                if (value != null)
+                {
+                    return value;
+                }
+                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "it did not come in time " + explain?.Invoke());
+                Thread.Sleep(50);
+            }
+        }
     }
 }
