@@ -23,22 +23,8 @@ namespace Tango.Tests
     // server stand-in started in this process and its data put in first. The course comes from the server through
     // Load; the review state of its items (what is due) is set in the database as input.
     [Collection("Tango app")]
-    public class ForMeReviewTests : IAsyncLifetime
+    public class ForMeReviewTests : ServerStandInTests
     {
-        WebApplication server;
-
-        public async Task InitializeAsync()
-        {
-            server = await ServerApp.StartAsync("http://127.0.0.1:0");
-            ServerHelper.ServerUrl = server.Urls.First();
-        }
-
-        public async Task DisposeAsync()
-        {
-            ServerHelper.ServerUrl = null;
-            await server.DisposeAsync();
-        }
-
         [Fact]
         public void TheForMeAppShowsTheForMeAndUtilityBarsAndTheOtherAppsDoNot()
         {

@@ -30,25 +30,16 @@ namespace Tango.Tests
     // this process and its data put in first. The Kanji tools run in the Kanji app (the ForMe app has no words), with
     // admin mode on (it shows the details page's QA and Rels buttons).
     [Collection("Tango app")]
-    public class ForMeToolsTests : IAsyncLifetime
+    public class ForMeToolsTests : ServerStandInTests
     {
         // 木 as four strokes (across, down, left sweep, right sweep) and the RELS RelativeCreaterHelper makes of them.
         const string TreeCords = "[150,300;500,80;480,350;520,350],[;;;],[850,300;500,950;150,800;850,800]";
         const string TreeRels = "[S1;E1,S1e|S2,S1n,S1e,E1w;E2,S1s,S1e,E1w|S3,S2s,E2n,S1e,E1w;E3,S3s,S3w|S4,S2s,E3n,E3e,E1w;E4,S3s,S4e]";
 
-        WebApplication server;
-
-        public async Task InitializeAsync()
-        {
-            server = await ServerApp.StartAsync("http://127.0.0.1:0");
-            ServerHelper.ServerUrl = server.Urls.First();
-        }
-
-        public async Task DisposeAsync()
+        public override async Task DisposeAsync()
         {
             Global.jishosWithFreq.Clear();
-            ServerHelper.ServerUrl = null;
-            await server.DisposeAsync();
+            await base.DisposeAsync();
         }
 
         [Fact]

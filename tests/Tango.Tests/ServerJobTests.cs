@@ -18,23 +18,9 @@ namespace Tango.Tests
     // set in the database as input. The tests stay on one thread (no await): the screen tells the app's background
     // work by the busy pool threads.
     [Collection("Tango app")]
-    public class ServerJobTests : IAsyncLifetime
+    public class ServerJobTests : ServerStandInTests
     {
         const string Input = "UPDATE SETTINGS SET LVLDESCSHOWNCOUNT1 = 3, KANAQUESTIONCOUNT = 0, HANGULETOKANSWERFORMAT = 2, AUDIOSPEED = 0, PURCH1 = 1";
-
-        WebApplication server;
-
-        public async Task InitializeAsync()
-        {
-            server = await ServerApp.StartAsync("http://127.0.0.1:0");
-            ServerHelper.ServerUrl = server.Urls.First();
-        }
-
-        public async Task DisposeAsync()
-        {
-            ServerHelper.ServerUrl = null;
-            await server.DisposeAsync();
-        }
 
         [Fact]
         public void SendFeedbackRefusesTenCharactersStoresALongerMessageAndTheCommentsListShowsIt()

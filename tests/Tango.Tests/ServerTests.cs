@@ -14,23 +14,15 @@ namespace Tango.Tests
     // the jobs that go through the server are in ServerJobTests.
     // DB and ServerHelper.ServerUrl are static: these tests share the app tests' collection.
     [Collection("Tango app")]
-    public class ServerTests : IAsyncLifetime
+    public class ServerTests : ServerStandInTests
     {
         static readonly DateTime T0 = new DateTime(2024, 5, 1, 9, 0, 0);
 
-        WebApplication server;
         readonly string folder = Directory.CreateTempSubdirectory("tango-server-").FullName;
 
-        public async Task InitializeAsync()
+        public override async Task DisposeAsync()
         {
-            server = await ServerApp.StartAsync("http://127.0.0.1:0");
-            ServerHelper.ServerUrl = server.Urls.First();
-        }
-
-        public async Task DisposeAsync()
-        {
-            ServerHelper.ServerUrl = null;
-            await server.DisposeAsync();
+            await base.DisposeAsync();
             Directory.Delete(folder, true);
         }
 

@@ -1,10 +1,13 @@
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Korean;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Hosting;
 using Shared;
+using Shared.Server;
+using TangoServer;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -98,6 +101,24 @@ namespace Tango.Tests
                 Assert.True(clock.ElapsedMilliseconds < timeoutMs, "it did not come in time " + explain?.Invoke());
                 Thread.Sleep(50);
             }
+        }
+    }
+
+    // Starts the server stand-in on a free loopback port for each test and points the app's client at it.
+    public abstract class ServerStandInTests : IAsyncLifetime
+    {
+        protected WebApplication server;
+
+        public virtual async Task InitializeAsync()
+        {
+            server = await ServerApp.StartAsync("http://127.0.0.1:0");
+            ServerHelper.ServerUrl = server.Urls.First();
+        }
+
+        public virtual async Task DisposeAsync()
+        {
+            ServerHelper.ServerUrl = null;
+            await server.DisposeAsync();
         }
     }
 }

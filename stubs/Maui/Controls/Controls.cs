@@ -132,7 +132,46 @@ namespace Microsoft.Maui.Controls
         public override string ToString() => string.Concat(spans.Select(s => s.Text));
     }
 
-    public class Button : View, ITextStyle
+    // What Button and ImageButton share: the touch events and the command a tap runs.
+    public abstract class ButtonElement : View
+    {
+        public abstract ICommand Command { get; set; }
+
+        public event EventHandler Clicked;
+        public event EventHandler Pressed;
+        public event EventHandler Released;
+
+        public void SendClicked()
+        {
+            if (!IsEnabled)
+            {
+                return;
+            }
+            Clicked?.Invoke(this, EventArgs.Empty);
+            if (Command?.CanExecute(null) == true)
+            {
+                Command.Execute(null);
+            }
+        }
+
+        public void SendPressed()
+        {
+            if (IsEnabled)
+            {
+                Pressed?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public void SendReleased()
+        {
+            if (IsEnabled)
+            {
+                Released?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    public class Button : ButtonElement, ITextStyle
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Button), null).Layout();
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Button), null);
@@ -152,40 +191,7 @@ namespace Microsoft.Maui.Controls
         public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
         public double BorderWidth { get => (double)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-
-        public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
-
-        public void SendClicked()
-        {
-            if (!IsEnabled)
-            {
-                return;
-            }
-            Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command?.CanExecute(null) == true)
-            {
-                Command.Execute(null);
-            }
-        }
-
-        public void SendPressed()
-        {
-            if (IsEnabled)
-            {
-                Pressed?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public void SendReleased()
-        {
-            if (IsEnabled)
-            {
-                Released?.Invoke(this, EventArgs.Empty);
-            }
-        }
+        public override ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
 
         internal override Size MeasureContent(double widthConstraint, double heightConstraint)
         {
@@ -195,48 +201,15 @@ namespace Microsoft.Maui.Controls
         }
     }
 
-    public class ImageButton : View
+    public class ImageButton : ButtonElement
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(ImageButton), null);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(ImageButton), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(ImageButton), default(Thickness)).Layout();
 
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+        public override ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-
-        public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
-
-        public void SendClicked()
-        {
-            if (!IsEnabled)
-            {
-                return;
-            }
-            Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command?.CanExecute(null) == true)
-            {
-                Command.Execute(null);
-            }
-        }
-
-        public void SendPressed()
-        {
-            if (IsEnabled)
-            {
-                Pressed?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public void SendReleased()
-        {
-            if (IsEnabled)
-            {
-                Released?.Invoke(this, EventArgs.Empty);
-            }
-        }
 
         internal override Size MeasureContent(double widthConstraint, double heightConstraint) => new Size(40 + Padding.HorizontalThickness, 40 + Padding.VerticalThickness);
     }

@@ -176,15 +176,10 @@ namespace Microsoft.Maui.Hosting
         {
             switch (target)
             {
-                case Button button:
+                case ButtonElement button:
                     button.SendPressed();
                     button.SendReleased();
                     button.SendClicked();
-                    return;
-                case ImageButton imageButton:
-                    imageButton.SendPressed();
-                    imageButton.SendReleased();
-                    imageButton.SendClicked();
                     return;
                 case CheckBox checkBox:
                     checkBox.Toggle();
@@ -226,15 +221,14 @@ namespace Microsoft.Maui.Hosting
         public static bool HasAction(Button button)
         {
             return button.Command != null
-                || ButtonEvents.Any(name => typeof(Button).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(button) != null);
+                || ButtonEvents.Any(name => typeof(ButtonElement).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(button) != null);
         }
 
         static readonly string[] ButtonEvents = { nameof(Button.Clicked), nameof(Button.Pressed), nameof(Button.Released) };
 
         static bool TakesTaps(Element element)
         {
-            return element is Button
-                || element is ImageButton
+            return element is ButtonElement
                 || element is CheckBox
                 || element is InputView
                 || ScreenTree.IsWritingView(element)
