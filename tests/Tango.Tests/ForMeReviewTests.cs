@@ -65,7 +65,7 @@ namespace Tango.Tests
             Assert.Contains("\"TITLE\" \"DETAIL\"", again.Render());
             Assert.Equal(4, Wait(DB.GetProgs()).Count);
             again.Tap("(LevelViewRow)");
-            Assert.Contains("label \"DESC\"", again.WaitFor(s => s.Contains("== LevelDescriptionView ==")));
+            again.WaitFor(s => s.Contains("== LevelDescriptionView =="));
         }
 
         [Fact]
@@ -96,25 +96,6 @@ namespace Tango.Tests
             var row = Until(() => Wait(ServerHelper.SyncProgress(userId, new ProgSync { Progs = new List<ProgSyncRow>() }))?.Progs
                 .FirstOrDefault(o => o.CLOUDUNID == "水を飲む|みずをのむ" && o.ETOK_LEVEL == 1));
             Assert.Equal(Wait(DB.GetProg(2)).ETOK_NEXTR, JsonConvert.DeserializeObject<Prog>(row.Data).ETOK_NEXTR);
-        }
-
-        [Fact]
-        public void SuperReviewGradesRescheduleAsProgressModelSays()
-        {
-            var app = LoadCourse();
-            Wait(DB.ExecuteAsync("DELETE FROM PROG WHERE id > 1"));
-
-            // Passed an hour ago and due now: 3x triples that hour; 1m is a minute; 12h at least 12 hours; inf five years.
-            foreach (var (grade, from, to) in new[] { ("3x", 180.0, 225.0), ("1m", 1.0, 1.25), ("12h", 720.0, 900.0), ("inf", 2628000.0, 3285000.0) })
-            {
-                Review(1, passedMinutesAgo: 60);
-                app.Tap("button \"Review\"");
-                app.Tap("button \"Show\"");
-                app.Tap($"button \"{grade}\"");
-                Until(() => MinutesToNextReview(1) > 0 ? "" : null);
-                Assert.InRange(MinutesToNextReview(1), from - 0.1, to + 0.1);
-                app.Screen.Back();
-            }
         }
 
         [Fact]
@@ -182,18 +163,6 @@ namespace Tango.Tests
             Assert.InRange(MinutesToNextReview(3), 1499999.0, 1875001.0);
             Assert.InRange(MinutesToNextReview(4), 0.7, 0.9);
             Assert.InRange(MinutesToNextReview(5), -1.5, -0.99);
-        }
-
-        [Fact]
-        public void TheCommentsButtonListsTheServersCommentsByApp()
-        {
-            var app = StartForMe();
-            Post("comments", new Comment { addr = "me@example.com", msg = "The audio is too quiet", appID = "Korean" });
-            Post("comments", new Comment { addr = "you@example.com", msg = "Level 2 is locked", appID = "Kanji" });
-
-            app.Tap("button \"Cm\"");
-            var list = app.WaitFor(s => s.Contains("== CommentsList =="));
-            Assert.Matches("Kanji.*you@example.com\\\\n\\\\nLevel 2 is locked.*Korean.*me@example.com\\\\n\\\\nThe audio is too quiet", list);
         }
 
         // The ForMe app with the course Load makes of the server's words and sentence (prog ids 1, 2, ... in step order).

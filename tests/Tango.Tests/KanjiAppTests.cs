@@ -19,7 +19,7 @@ using Point = Microsoft.Maui.Graphics.Point;
 
 namespace Tango.Tests
 {
-    // The Kanji app (issue 8): levels and sub-levels, cram lessons, N1 lessons, the kanji grid, kanji details and reviews,
+    // The Kanji app (issue 8): levels and sub-levels, cram lessons, the kanji grid, kanji details and reviews,
     // driven as the text screen drives them, then the rules under them. Rows a job needs (a higher level, stroke data,
     // the word the grid's details wait for) are added to the database as input.
     public class KanjiAppTests
@@ -48,8 +48,8 @@ namespace Tango.Tests
             app.Tap("JLPT N5");
             var screen = app.WaitFor(s => s.Contains("Ready To Learn!"));
             Assert.IsType<LessonSelectPage>(app.Page);
-            Assert.Contains("row \"休\" \"Lesson 1\" \"わたし, です, さん\" \"Ready To Learn!\"", screen);
-            Assert.Contains("row \"聞\" \"Lesson 59\"", screen);
+            Assert.Contains("row \"休\" \"Lesson 1\" \"お休みなさい, 初めまして, 家族\" \"Ready To Learn!\"", screen);
+            Assert.Contains("row \"凄\" \"Lesson 43\"", screen);
             app.Tap("backx.png");
 
             app.Tap("JLPT N4");
@@ -69,7 +69,7 @@ namespace Tango.Tests
                 // Lesson 60: a word of two kanji and one of one kanji (with strokes)
                 "INSERT INTO G(PK, ID, L, SORTORDER, TITLE, DETAILTITLE, ICONCHAR, GTYPE) VALUES(200, 200, 1, 60, 'Lesson 60', 'mine', '先', 'word');" +
                 "INSERT INTO W(G, SORTORDER, J, KJ, K, ENG, FIRSTSINGLEKJ, PROG, AUDIOFILE, CORDS, RELS) SELECT 200, PK, J, KJ, K, ENG, FIRSTSINGLEKJ, PROG, AUDIOFILE, CORDS, RELS " +
-                "FROM W WHERE G = 6 AND KJ IN ('先生', '一') ORDER BY PK; UPDATE W SET ID = PK WHERE G = 200;");
+                "FROM W WHERE G IN (2, 3) AND KJ IN ('先生', '一') ORDER BY PK; UPDATE W SET ID = PK WHERE G = 200;");
             var words = DB.GetWords(200).GetAwaiter().GetResult();
             app.Tap("JLPT N5");
             app.TapWhenShown("\"Lesson 60\"");
@@ -107,35 +107,10 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public void AnN1LessonShowsItsWordsOneByOneAndClosesAfterTheLast()
-        {
-            // N1 lessons run where the app is not Kanji (the Kanji app crams every lesson): here the grammar app, on the Kanji course's database.
-            var kanji = Start("UPDATE SETTINGS SET LVLDESCSHOWNCOUNT2 = 3;" +
-                "INSERT INTO L(PK, ID, TIER, SORTORDER, TITLE, DETAILTITLE, ICONCHAR) VALUES(2, 2, 1, 2, 'JLPT N1', 'Advanced words', '一');" +
-                "INSERT INTO G(PK, ID, L, SORTORDER, TITLE, DETAILTITLE, ICONCHAR, GTYPE) VALUES(100, 100, 2, 1, 'N1 Lesson', '曖昧, 斡旋', '曖', 'n1');" +
-                "INSERT INTO W(G, SORTORDER, J, KJ, K, ENG, AUDIOFILE) VALUES(100, 1, '曖昧[あいまい]', '曖昧', 'あいまい', 'vague', 'n1a'), " +
-                "(100, 2, '斡旋[あっせん]', '斡旋', 'あっせん', 'mediation', 'n1b'); UPDATE W SET ID = PK WHERE G = 100;");
-            var app = new TangoApp(AppType.Gram, kanji.DataFolder);
-            app.Tap("JLPT N1");
-            app.TapWhenShown("N1 Lesson");
-
-            foreach (var eng in new[] { "vague", "mediation" })
-            {
-                var question = WaitForQuestion(app);
-                Assert.IsType<KoreanShowView>(question);
-                app.WaitFor(s => s.Contains($"label \"{eng}\""));
-                app.TapWhenShown("label \"OK\"");
-                WaitForNext(app, question);
-            }
-            app.WaitFor(s => s.Contains("row \"曖\" \"N1 Lesson\""));
-            Assert.IsType<LessonSelectPage>(app.Page);
-        }
-
-        [Fact]
         public void TheGridListsTheJlptKanjiColouredByWhatIsLearnedSearchesAndOpensDetailsOnlyWithItsWord()
         {
             var app = Start();
-            Learn(6);
+            Learn(2);
             app.Tap("JLPT N5");
             app.TapWhenShown("fourbyfour.png");
             app.WaitFor(s => s.Contains("row \"JLPT N1\"") && s.Contains("button \"一\""));
@@ -168,7 +143,7 @@ namespace Tango.Tests
         public void CustomReviewOnATabletReviewsTheLearnedWordsWithTheChosenKanji()
         {
             var app = Start("UPDATE SETTINGS SET AUDIOSPEED = 0");
-            Learn(6);
+            Learn(2);
             HostSettings.Idiom = DeviceIdiom.Tablet;
             try
             {
@@ -188,7 +163,7 @@ namespace Tango.Tests
                 {
                     asked.Add(Answer(app, words, w => false).Word.KJ);
                 }
-                // Of lesson 6's words only 先生 has 先: asked both ways.
+                // Of lesson 2's words only 先生 has 先: asked both ways.
                 Assert.Equal(new[] { "先生", "先生" }, asked);
             }
             finally
@@ -209,8 +184,8 @@ namespace Tango.Tests
             Assert.Contains("label \"一\"", screen);
             var rows = ((KanjiDetailsViewModel)app.Page.BindingContext).RowDatas;
             Assert.Equal(DB.GetWordsWithKj("一").GetAwaiter().GetResult().Count, rows.Count);
-            Assert.Contains("row \"いち\" \"一\" \"いち\" \"1-6\" \"one\"", screen);
-            Assert.Contains("row \"いっ\" \"一歳\" \"いっさい\" \"1-41\" \"1 year old\"", screen);
+            Assert.Contains("row \"いち\" \"一\" \"いち\" \"1-3\" \"one\"", screen);
+            Assert.Contains("row \"いっ\" \"一歳\" \"いっさい\" \"1-29\" \"1 year old\"", screen);
             Assert.Equal(Color.FromArgb("#89faab"), rows.First(r => r.Kj == "一").ReadingFontColor);
 
             // Drawn backwards the stroke is refused; drawn from dot to dot it finishes the kanji; Reset starts it again.
@@ -229,10 +204,10 @@ namespace Tango.Tests
         public void ReviewPastDueAsksTheDueWordsTheWayTheyAreDueAndReschedulesThem()
         {
             var app = Start("UPDATE SETTINGS SET AUDIOSPEED = 0");
-            Learn(1, 6);
-            var watashi = Word("わたし");
+            Learn(2);
+            var sensei = Word("先生");
             var gakusei = Word("学生");
-            SetDue(watashi.PROG, eToK: true);
+            SetDue(sensei.PROG, eToK: true);
             SetDue(gakusei.PROG, eToK: false);
 
             app.Tap("JLPT N5");
@@ -245,17 +220,17 @@ namespace Tango.Tests
                 asked.Add((word.KJ, question.GetType(), wrong));
             }
 
-            // E->K due: English to kana (to kanji, which a word in kana has none of); K->E due: kanji to kana to English.
-            Assert.Equal(new[] { ("わたし", typeof(KjDrawView), false), ("学生", typeof(KjWideButtonView), true) }, asked.OrderBy(o => o.Item1 != "わたし"));
+            // E->K due: English to kana to kanji; K->E due: kanji to kana to English.
+            Assert.Equal(new[] { ("先生", typeof(KjDrawView), false), ("学生", typeof(KjWideButtonView), true) }, asked.OrderBy(o => o.Item1 != "先生"));
 
             // Answered right, the next review is days away; answered wrongly, hours.
             var next = new Dictionary<string, DateTime>
             {
-                ["わたし"] = DB.GetProg(watashi.PROG).GetAwaiter().GetResult().ETOK_NEXTR,
+                ["先生"] = DB.GetProg(sensei.PROG).GetAwaiter().GetResult().ETOK_NEXTR,
                 ["学生"] = DB.GetProg(gakusei.PROG).GetAwaiter().GetResult().KTOE_NEXTR,
             };
             Assert.InRange(next["学生"], DateTime.Now, DateTime.Now.AddDays(1));
-            Assert.True(next["わたし"] > DateTime.Now.AddDays(2));
+            Assert.True(next["先生"] > DateTime.Now.AddDays(2));
         }
 
         // ---- the rules under the jobs ----
@@ -298,10 +273,10 @@ namespace Tango.Tests
         public void TrickiesNeverOfferTheRightAnswerAsAWrongOne()
         {
             Start();
-            Learn(13, 19, 58);
-            // 紙 and 髪 are both かみ; ~が and ~けど (lesson 58) both "but".
+            Learn(1, 9, 13);
+            // 紙 and 髪 are both かみ; 兄 and お兄さん (lesson 1) both "older brother".
             var paper = Word("紙");
-            var but = DB.GetWords(58).GetAwaiter().GetResult().First(o => o.KJ == "~が");
+            var but = Word("兄");
             for (var i = 0; i < 20; i++)
             {
                 foreach (var (data, answer) in new[]
@@ -343,11 +318,12 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public void TheCourseHoldsEveryN5WordWithItsKanjiKanaAndEnglishInLessonsOfTwenty()
+        public void TheCourseHoldsEveryN5WordWrittenWithKanjiWithItsKanaAndEnglishInLessonsOfTwenty()
         {
             Start();
             var words = DB.GetAllWordsOnce().GetAwaiter().GetResult();
-            var raw = N5.Load().Select(o => (J: o.J.Replace(" ", ""), o.Eng_Tango)).Distinct().ToList();
+            var raw = N5.Load().Select(o => (J: o.J.Replace(" ", ""), o.Eng_Tango)).Distinct()
+                .Where(o => KanaHelper.StringWithoutKanas(o.J.Contains('[') ? FuriganaHelper.KanjiFromFuriganaString(o.J) : o.J) != "").ToList();
             Assert.Equal(raw.Count, words.Count);
             Assert.Equal(raw, words.OrderBy(o => o.PK).Select(o => (o.J, o.ENG)));
             foreach (var w in words)
@@ -358,14 +334,14 @@ namespace Tango.Tests
 
             // Readings over one kanji, over a group ending in kana, over digits, and kana before a reading.
             foreach (var (kj, k) in new[] { ("男の人", "おとこのひと"), ("お休みなさい", "おやすみなさい"), ("一つ", "ひとつ"), ("後ろ", "うしろ"),
-                ("11日", "じゅういちにち"), ("1つ目", "ひとつめ"), ("1月", "いちがつ"), ("1時", "いちじ"), ("わたし", "わたし") })
+                ("11日", "じゅういちにち"), ("1つ目", "ひとつめ"), ("1月", "いちがつ"), ("1時", "いちじ") })
             {
                 Assert.Equal(k, words.First(o => o.KJ == kj).K);
             }
 
             var lessons = DB.GetGroupsForLevelPk(1).GetAwaiter().GetResult();
-            Assert.Equal(59, lessons.Count);
-            Assert.All(lessons.Take(58), g => Assert.Equal(20, words.Count(w => w.G == g.pk)));
+            Assert.Equal(43, lessons.Count);
+            Assert.All(lessons.Take(42), g => Assert.Equal(20, words.Count(w => w.G == g.pk)));
             Assert.Equal("JLPT N5", DB.GetLevels().GetAwaiter().GetResult().Single().title);
         }
 

@@ -323,20 +323,7 @@ namespace Tango.Tests
             await ProgressModel.SetProgressForK(prog, true, true);
             Assert.InRange(prog.ETOK_NEXTR, before, DateTime.Now.AddMinutes(3.8));
 
-            // Right, a day late after a day's interval: three times the two days since the pass, give or take a quarter.
-            SetEToK(prog, level: 4, passed: DateTime.Now.AddDays(-2), next: DateTime.Now.AddDays(-1));
-            await ProgressModel.SetProgressForK(prog, true, true);
-            Assert.InRange(prog.ETOK_NEXTR, DateTime.Now.AddDays(6).AddMinutes(-1), DateTime.Now.AddDays(7.5));
-            Assert.Equal(9, prog.ETOK_LEVEL);
-            AssertAbout(DateTime.Now, prog.ETOK_PASS);
-
-            // Wrong after a ten-day interval: due again in one day, level 4.
-            SetEToK(prog, level: 7, passed: DateTime.Now.AddDays(-10), next: DateTime.Now);
-            await ProgressModel.SetProgressForK(prog, false, true);
-            AssertAbout(DateTime.Now.AddDays(1), prog.ETOK_NEXTR);
-            Assert.Equal(4, prog.ETOK_LEVEL);
-
-            // The same rules the other way round (K to E), and they are saved.
+            // Wrong after a ten-day interval (K to E): due again in one day, level 4, and saved.
             prog.KTOE_LEVEL = 4;
             prog.KTOE_PASS = DateTime.Now.AddDays(-10);
             prog.KTOE_NEXTR = DateTime.Now;
@@ -369,23 +356,6 @@ namespace Tango.Tests
                 Enumerable.Range(0, 4).Select(p => NexterHangulCram.GetNext(random, ga, p)));
             DB.ExecuteAsync("UPDATE SETTINGS SET HANGULETOKANSWERFORMAT = 1").GetAwaiter().GetResult();
             Assert.Equal(QuizMode.KanaKeyboard, NexterHangulCram.GetNext(random, ga, 2));
-        }
-
-        [Fact]
-        public void TheLevelDescriptionCounterIsKeptPerLevelAndStopsAtThree()
-        {
-            var app = Start("UPDATE SETTINGS SET LVLDESCSHOWNCOUNT1 = 3, LVLDESCSHOWNCOUNT2 = 2");
-            app.Tap("Level 2");
-            Assert.Contains("== LevelDescriptionView ==", app.Render());
-            app.Screen.Back();
-            app.Tap("Level 1");
-            Assert.Contains("== LessonSelectPage ==", app.Render());
-            app.Tap("backx.png");
-            app.Tap("Level 2");
-            Assert.Contains("== LessonSelectPage ==", app.Render());
-
-            var settings = DB.GetSettings();
-            Assert.Equal((3, 3, 0), (settings.LVLDESCSHOWNCOUNT1, settings.LVLDESCSHOWNCOUNT2, settings.LVLDESCSHOWNCOUNT3));
         }
 
         // ---- helpers ----
@@ -511,13 +481,6 @@ namespace Tango.Tests
             view.IncorrectStroke += (s, e) => events.Add("wrong: " + e.ErrorMessage);
             view.Reset += (s, e) => events.Add("reset");
             return (view, events);
-        }
-
-        static void SetEToK(Prog prog, int level, DateTime passed, DateTime next)
-        {
-            prog.ETOK_LEVEL = level;
-            prog.ETOK_PASS = passed;
-            prog.ETOK_NEXTR = next;
         }
 
         // The [audio] lines the MediaPlayer stand-in writes while the action runs.

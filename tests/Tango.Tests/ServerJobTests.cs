@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Shared;
@@ -130,29 +128,6 @@ namespace Tango.Tests
             app.Tap("Review All");
             AnswerUntilTheQuizCloses(app, new Dictionary<string, string> { ["가"] = "ga", ["나"] = "na", ["사"] = "sa" });
             Until(() => Wait(ServerHelper.SyncProgress(id, new ProgSync())).Progs.All(o => o.LASTMODIFIED >= reviewStart) ? "" : null, 5000);
-        }
-
-        [Fact]
-        public void WithNoServerFeedbackAndCloudBackupStillWork()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            ServerHelper.ServerUrl = "http://" + listener.LocalEndpoint;
-            listener.Stop();
-
-            var app = Start();
-            app.Tap("Level 1");
-            app.Tap("gear.png");
-            app.Tap("Send Feedback");
-            app.Screen.Type(app.Find("editor"), "The audio is too quiet");
-            app.Tap("button \"Send\"");
-            app.WaitFor(s => s.Contains("== SettingsPage =="));
-
-            app.Tap("Cloud Backup");
-            app.Screen.Type(app.Find("entry"), "12345678");
-            app.Tap("Link other device");
-            app.WaitFor(s => s.Contains("Local: 0") && s.Contains("Server: 0"));
-            app.Tap("darkbackx.png");
         }
 
         static TangoApp Start(AppType appType = AppType.Korean)

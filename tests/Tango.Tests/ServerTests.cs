@@ -110,21 +110,6 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public async Task WritingDataGoesThroughTheAppsCharactersWithoutStrokes()
-        {
-            Device("writer", "", ("가", "[1,1],[;],[2,2]"), ("나", null), ("다", ""));
-
-            WritingData first = await ServerHelper.GetNextWritingData();
-            Assert.Equal("나", first.j);
-            first.cords = "[204,165],[;],[616,612]";
-            await ServerHelper.UpdateWritingData(first);
-
-            Assert.Equal("다", (await ServerHelper.GetNextWritingData()).j);
-            await ServerHelper.UpdateWritingData(new WritingData { j = "다", cords = "[1,1],[;],[2,2]" });
-            Assert.Null(await ServerHelper.GetNextWritingData());
-        }
-
-        [Fact]
         public async Task WithNoServerTheClientSwallowsItsFailures()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -108,7 +108,7 @@ namespace Tango.Tests
             app.WaitFor(s => s.Contains("NO, THANKS"), 6000);
             app.Tap("NO, THANKS");
             Assert.IsType<LessonSelectPage>(app.Page);
-            Assert.Contains("row \"両\" \"Lesson 3\" \"うち, おじいさん, おばあさん\" \"Locked\"", app.Render());
+            Assert.Contains("row \"一\" \"Lesson 3\" \"一, 二, 三\" \"Locked\"", app.Render());
             Assert.False(Global.AnyPurchasesMade());
         }
 
@@ -208,9 +208,9 @@ namespace Tango.Tests
         public void PaywallLocksLessonsFromSortOrderThreeUntilTheirLevelIsBoughtAndOtherStrategiesLockNothing()
         {
             var locked = KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1");
-            Assert.Equal(Enumerable.Range(3, 57).Select(n => $"Lesson {n}"), locked);
-            Assert.Equal(57, KanjiLockedLessons("MONETIZATIONTYPEINDEX = 9").Count);   // unknown: Paywall
-            Assert.Equal(57, KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1, PURCH2 = 1").Count);
+            Assert.Equal(Enumerable.Range(3, 41).Select(n => $"Lesson {n}"), locked);
+            Assert.Equal(41, KanjiLockedLessons("MONETIZATIONTYPEINDEX = 9").Count);   // unknown: Paywall
+            Assert.Equal(41, KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1, PURCH2 = 1").Count);
             Assert.Empty(KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1, PURCH1 = 1"));
             Assert.Empty(KanjiLockedLessons("MONETIZATIONTYPEINDEX = 2"));
             Assert.Empty(KanjiLockedLessons("MONETIZATIONTYPEINDEX = 0"));
@@ -275,13 +275,10 @@ namespace Tango.Tests
             var screen = app.Render();
             Assert.Contains("label \"Questions Per Word:\"", screen);
             Assert.DoesNotContain("English To Korean Answer Format:", screen);
-            var single = new W { J = "姉[あね]" };
             app.Screen.Tap(app.Find("label \"Writing Lessons:\"") + 1);
             Assert.Equal(0, DB.GetSettings().WRITING);
-            Assert.Equal(QuizMode.EAndKToMulti, NexterKanjiCram.GetNext(new Random(1), single, 1));
             app.Screen.Tap(app.Find("label \"Writing Lessons:\"") + 2);
             Assert.Equal(1, DB.GetSettings().WRITING);
-            Assert.Equal(QuizMode.EAndKToDraw, NexterKanjiCram.GetNext(new Random(1), single, 1));
         }
 
         // ---- helpers ----

@@ -99,7 +99,6 @@ namespace Shared.Model
             currentW = w;
             switch (quizMode)
             {
-                case QuizMode.Show: // what N1QuizModel passes
                 case QuizMode.KjShow:
                     this.QuestionAnswerView = new KoreanShowView(this, w);
                     break;

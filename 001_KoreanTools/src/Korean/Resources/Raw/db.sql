@@ -94,7 +94,7 @@ VALUES (1, 0, 0, 0, 1, 0, 0, 1,
     0, 0, 0, 0, 0,
     0, 0, 0, 0, 3, 1, 0);
 
--- Levels.  G.L holds the level's PK.
+-- Levels.  G.L holds the level's PK.  The level description reads LVLDETAILTITLE as text, also where a row leaves it out (ForMe's Loader).
 CREATE TABLE L (
     PK INTEGER PRIMARY KEY,
     ID INTEGER,
@@ -103,7 +103,7 @@ CREATE TABLE L (
     "DESC" TEXT,
     TITLE TEXT,
     DETAILTITLE TEXT,
-    LVLDETAILTITLE TEXT,
+    LVLDETAILTITLE TEXT DEFAULT '',
     ICONCHAR TEXT,
     ICONCHARFONTTYPE TEXT
 );

@@ -22,7 +22,7 @@ public static class Loader
       await DB.ExecuteAsync("DELETE FROM PROG WHERE 1 = 1").ConfigureAwait(false);
       await DB.ExecuteAsync("DELETE FROM W WHERE 1 = 1").ConfigureAwait(false);
 
-      await DB.ExecuteAsync("INSERT INTO L(ID, SORTORDER, TIER, LVLDETAILTITLE, DETAILTITLE, ICONCHAR, TITLE) " +
+      await DB.ExecuteAsync("INSERT INTO L(ID, SORTORDER, TIER, DESC, DETAILTITLE, ICONCHAR, TITLE) " +
                             "VALUES(1, 1, 1, 'DESC', 'DETAIL', 'X', 'TITLE')");
       await DB.ExecuteAsync("INSERT INTO G(L, SORTORDER, PURCHID, DETAILTITLE, ICONCHAR, TITLE, GType) " +
                             "VALUES(1, 1, 0, 'NEW LESSON', 'X', '', 'word')");

@@ -61,11 +61,6 @@ namespace Shared.Model
             }
 
             currentQuestion = SetNextQuestion();
-            if (currentQuestion == null)
-            {
-                QuizDone?.Invoke(this, new EventArgs());
-                return;
-            }
 
             Task.Run(async () =>
             {
@@ -97,7 +92,7 @@ namespace Shared.Model
             }
 
             currentQuestionIndex++;
-            return currentQuestionIndex < questions.Count ? questions[currentQuestionIndex] : null; // past the last: the quiz is done
+            return questions[currentQuestionIndex];
         }
 
         private async Task ShowCurrentQuestion()

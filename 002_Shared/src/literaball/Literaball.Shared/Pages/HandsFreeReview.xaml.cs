@@ -18,11 +18,5 @@ public class HandsFreeReviewViewModel : ViewModel
 		: base(navigation)
 	{
 	}
-
-	// Bound to HandsFreeQuiz, which starts with these values and only stores them: questions follow one another by themselves.
-	public bool AutoNextMode { get; set; } = true;
-	public double PercentComplete { get; set; }
-	public string StatusString { get; set; } = "NA";
-	public System.Windows.Input.ICommand QuizPercentUpdatedCommand { get; set; }
 }
 ////____________________________________________________________________________

@@ -155,12 +155,9 @@ namespace Shared.Pages.Quizzes.QuizViews
 
             questionViewDelegate.SetInstructionText(instructionText);
             IsDrawModeVisible = DrawMode;
-            // a word written in kana only (the N5 course has many) has no kanji to pick: the kana was the answer
-            IsMultiModeVisible = !DrawMode && KanaHelper.StringWithoutKanas(w.KJ) != "";
+            IsMultiModeVisible = !DrawMode;
             if (IsMultiModeVisible)
                 IsMultiPickerEnabled = true;
-            else if (!DrawMode)
-                DrawViewDone.Execute(null);
         }
 
         protected override void LoadOptionsFireAndForget()

@@ -1,0 +1,9 @@
+namespace Shared.Controls
+{
+    public enum CordType
+    {
+        Start,
+        End,
+        Mid
+    }
+}
