@@ -205,6 +205,22 @@ namespace Tango.Tests
         }
 
         [Fact]
+        public void OnAndroidTheFirstTapOnALaterLessonOnceTheFirstIsLearnedAsksGooglePlayForAReviewAndTheNextOpensIt()
+        {
+            var app = Start(AppType.Korean, NoLevelIntros, "FIRSTLESSONCOMPLETED = 1, RATEMESHOWN = 0");
+            app.Tap("Level 1");
+            var shown = Printed(() =>
+            {
+                app.TapWhenShown("\"기, 니, 시\"");
+                app.WaitFor(s => DB.GetSettings().RATEMESHOWN == 1);
+                Assert.IsType<LessonSelectPage>(app.Page);
+                app.Tap("\"기, 니, 시\"");
+                app.WaitFor(s => app.Page is QuizPage);
+            });
+            Assert.Single(shown, "[review] in-app review requested");
+        }
+
+        [Fact]
         public void PaywallLocksLessonsFromSortOrderThreeUntilTheirLevelIsBoughtAndOtherStrategiesLockNothing()
         {
             var locked = KanjiLockedLessons("MONETIZATIONTYPEINDEX = 1");

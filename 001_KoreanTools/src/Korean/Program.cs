@@ -17,7 +17,7 @@ namespace Korean
                 Platform.Init(new MainActivity(), null);
                 Global.Singleton = null;
                 var global = new Global(appType, FileSystemHelper.GetDBPath());
-                global.SetInjectionClasses(new AudioPlayer(), null);
+                global.SetInjectionClasses(new AudioPlayer(), new RateMeWrapper());
                 app = new App();
             });
             return app;
