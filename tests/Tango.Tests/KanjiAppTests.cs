@@ -107,6 +107,28 @@ namespace Tango.Tests
         }
 
         [Fact]
+        public void AWrongKanjiPickedBeforeTheRightOneIsScoredWrongAndAskedAgain()
+        {
+            var app = Start("UPDATE SETTINGS SET WORDQUESTIONCOUNT = 1, AUDIOSPEED = 0;" +
+                "INSERT INTO G(PK, ID, L, SORTORDER, TITLE, DETAILTITLE, ICONCHAR, GTYPE) VALUES(201, 201, 1, 61, 'Lesson 61', 'ask', '聞', 'word');" +
+                "INSERT INTO W(G, SORTORDER, J, KJ, K, ENG, FIRSTSINGLEKJ, PROG, AUDIOFILE) SELECT 201, 1, J, KJ, K, ENG, FIRSTSINGLEKJ, PROG, AUDIOFILE " +
+                "FROM W WHERE KJ = '聞く' LIMIT 1; UPDATE W SET ID = PK WHERE G = 201;");
+            var words = DB.GetWords(201).GetAwaiter().GetResult();
+            app.Tap("JLPT N5");
+            app.TapWhenShown("\"Lesson 61\"");
+
+            var asked = new List<Type>();
+            while (WaitForQuestion(app) is View question)
+            {
+                asked.Add(question.GetType());
+                Answer(app, words, w => asked.Count == 2);
+            }
+
+            // Shown, then asked with a wrong kanji picked before 聞: asked once more.
+            Assert.Equal(new[] { typeof(KanjiShowView), typeof(KjDrawView), typeof(KjDrawView) }, asked);
+        }
+
+        [Fact]
         public void AnN1LessonShowsItsWordsOneByOneAndClosesAfterTheLast()
         {
             // N1 lessons run where the app is not Kanji (the Kanji app crams every lesson): here the grammar app, on the Kanji course's database.
@@ -434,7 +456,7 @@ namespace Tango.Tests
 
         static IEnumerable<string> Kanji(string screen) => Regex.Matches(screen, @"button ""(\p{IsCJKUnifiedIdeographs})""").Select(m => m.Groups[1].Value);
 
-        // Answers the question shown as one who knows the words does, first wrongly for the words asked (a choice only);
+        // Answers the question shown as one who knows the words does, first wrongly for the words asked (a choice or a picked kanji);
         // returns the word asked and whether a wrong answer was given. Words are told by the English or kanji shown.
         static (W Word, bool Wrong) Answer(TangoApp app, List<W> words, Func<W, bool> wrongFor)
         {
@@ -473,6 +495,11 @@ namespace Tango.Tests
                 }
                 else if (instruction == "Select the kanji..." && choices.Any(c => c.Text == word.KJ.Substring(0, 1)) && !screen.Contains("label \"OK\""))
                 {
+                    if (!wrong && wrongFor(word))
+                    {
+                        app.Screen.Tap(choices.Last(c => c.Text.Length == 1 && KanaHelper.IsKanji(c.Text[0]) && !word.KJ.Contains(c.Text)).N);
+                        wrong = true;
+                    }
                     foreach (var kj in KanaHelper.StringWithoutKanas(word.KJ))
                     {
                         app.Screen.Tap(Labels(app.Render()).Last(l => l.Text == kj.ToString()).N);

@@ -75,7 +75,7 @@ namespace Microsoft.Maui.Controls
             var resolved = current != null;
             for (int i = 0; i < parts.Length && current != null; i++)
             {
-                if (Mode != BindingMode.OneTime && current is INotifyPropertyChanged npc)
+                if (Mode != BindingMode.OneTime && Mode != BindingMode.OneWayToSource && current is INotifyPropertyChanged npc)
                 {
                     npc.PropertyChanged += OnSourceChanged;
                     listened.Add(npc);
