@@ -113,7 +113,7 @@ namespace Tango.Tests
         }
 
         [Fact]
-        public void APurchaseTheStoreLetsThroughUnlocksTheLevelAndTheLessonsOpen()
+        public void ThePaywallsUnlockButtonBuysAllLevelsAndTheLessonsOpen()
         {
             var app = Start(AppType.Kanji, "MONETIZATIONTYPEINDEX = 1");
             try
@@ -122,12 +122,12 @@ namespace Tango.Tests
                 app.Tap("\"Lesson 3\"");
                 app.WaitFor(s => s.Contains("Unlock for $9.99"));
 
-                // The page's one purchase button buys the single level it was opened for.
-                InAppBillingStandIn.CompleteNextPurchase("level_one_one_time_purch");
+                // The page's one purchase button, under "Unlock all levels and lessons!", buys all levels.
+                InAppBillingStandIn.CompleteNextPurchase("all_levels_one_time_purch");
                 app.Tap("Unlock for $9.99");
                 app.WaitFor(s => s.Contains("label \"Purchase successful!\""));
                 var settings = DB.GetSettings();
-                Assert.Equal((1, 0), (settings.PURCH1, settings.PURCH2));
+                Assert.Equal((1, 1, 1), (settings.PURCH1, settings.PURCH2, settings.PURCH7));
 
                 app.WaitFor(s => app.Page is LessonSelectPage && !s.Contains("Locked"));
                 app.Tap("\"Lesson 3\"");

@@ -26,7 +26,8 @@ namespace Plugin.InAppBilling
     /// <summary>
     /// The store behind CrossInAppBilling.Current. Every product is listed with a plain price
     /// ("$9.99" for an all-levels product, "$2.99" for a single level). A purchase does not go
-    /// through: PurchaseAsync answers null, which the app treats as a cancelled purchase.
+    /// through: PurchaseAsync prints the product asked for ("[billing] purchase ...: not paid") and
+    /// answers null, which the app treats as a cancelled purchase.
     /// Restore (GetPurchasesAsync) finds only purchases that went through.
     /// The one way to make a purchase go through is a test's own call to CompleteNextPurchase.
     /// </summary>
@@ -87,6 +88,7 @@ namespace Plugin.InAppBilling
         {
             lock (sync)
             {
+                Console.Out.WriteLine($"[billing] purchase {productId}: {(approved.Contains(productId) ? "paid" : "not paid")}");
                 if (!approved.Remove(productId))
                 {
                     return Task.FromResult<InAppBillingPurchase>(null);
