@@ -133,6 +133,21 @@ namespace Tango.Tests
         }
 
         [Fact]
+        public void AReviewLeftWithItsBackButtonSendsItsAnswersAtOnce()
+        {
+            var app = Start();
+            string id = Wait(ServerHelper.GetUserIdWithGoogleAccountOrAdd("a@example.com"));
+            Wait(DB.UpdateSettingToStringValue("SERVERUNIQUEID", id));
+            Learn("가", "나", "사");
+            app.Tap("Level 1");
+            var reviewStart = DateTime.Now;
+            app.TapWhenShown("Review All");
+            AnswerUntilTheQuizCloses(app, new Dictionary<string, string> { ["가"] = "ga", ["나"] = "na", ["사"] = "sa" }, 2);
+            app.Tap("backx.png");
+            Until(() => Wait(ServerHelper.SyncProgress(id, new ProgSync()))?.Progs.Any(o => o.LASTMODIFIED >= reviewStart) == true ? "" : null, 5000);
+        }
+
+        [Fact]
         public void WithNoServerFeedbackAndCloudBackupStillWork()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -181,12 +196,12 @@ namespace Tango.Tests
             }
         }
 
-        // Answers each multiple-choice question right (the characters and their romanisations, either way round).
-        static void AnswerUntilTheQuizCloses(TangoApp app, Dictionary<string, string> answers)
+        // Answers each multiple-choice question right (the characters and their romanisations, either way round), or the first few.
+        static void AnswerUntilTheQuizCloses(TangoApp app, Dictionary<string, string> answers, int questions = int.MaxValue)
         {
             var both = answers.Concat(answers.Select(o => KeyValuePair.Create(o.Value, o.Key))).ToDictionary(o => o.Key, o => o.Value);
             string asked = null;
-            while (true)
+            while (questions-- > 0)
             {
                 var screen = app.WaitFor(s => !(app.Page is QuizPage) || (s.Contains("Which of these is") && s != asked));
                 if (!(app.Page is QuizPage))

@@ -113,6 +113,21 @@ namespace Tango.Tests
         }
 
         [Fact]
+        public void ThePhonesBackLeavesAPageAsItsOwnBackDoesSoSettingsReopensAndTheReopenedLessonsStayLocked()
+        {
+            var app = Start(AppType.Kanji, "MONETIZATIONTYPEINDEX = 1");
+            OpenSettings(app, "JLPT N5");
+            app.Screen.Back();
+            app.Tap("gear.png");
+            Assert.IsType<SettingsPage>(app.Page);
+            app.Screen.Back();
+            app.Screen.Back();
+            OpenKanjiLessons(app);
+            app.Tap("聞く");
+            Assert.IsType<PurchasePage>(app.Page);
+        }
+
+        [Fact]
         public void APurchaseTheStoreLetsThroughUnlocksTheLevelAndTheLessonsOpen()
         {
             var app = Start(AppType.Kanji, "MONETIZATIONTYPEINDEX = 1");

@@ -85,7 +85,10 @@ namespace Microsoft.Maui.Hosting
             Settle();
         }
 
-        /// <summary>The phone's back button: cancels an open alert, else pops the navigation stack.</summary>
+        /// <summary>On Android the phone's back button goes to the app's activity (its OnBackPressed; set as the activity starts).</summary>
+        public static Action BackPressed { get; set; }
+
+        /// <summary>The phone's back button: cancels an open alert, else goes to the activity on Android, else pops the navigation stack.</summary>
         public void Back()
         {
             if (Alerts.Current != null)
@@ -98,7 +101,14 @@ namespace Microsoft.Maui.Hosting
             {
                 throw new InvalidOperationException("this is the first page: there is nothing to go back to");
             }
-            UiLoop.InvokeAsync(() => navigation.PopAsync(false)).GetAwaiter().GetResult();
+            if (BackPressed != null && HostSettings.Platform == Devices.DevicePlatform.Android)
+            {
+                OnUi(BackPressed);
+            }
+            else
+            {
+                UiLoop.InvokeAsync(() => navigation.PopAsync(false)).GetAwaiter().GetResult();
+            }
             Settle();
         }
 

@@ -8,10 +8,11 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static partial class Platform
     {
-        // What MAUI does when the app's activity starts: it becomes the current activity.
+        // What MAUI does when the app's activity starts: it becomes the current activity, the one the phone's back button goes to.
         public static void Init(Activity activity, Bundle bundle)
         {
             CurrentActivity = activity;
+            Microsoft.Maui.Hosting.Screen.BackPressed = activity.OnBackPressed;
         }
     }
 }

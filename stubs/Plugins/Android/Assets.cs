@@ -17,6 +17,12 @@ namespace Android.App
     public partial class Activity
     {
         public AssetManager Assets { get; } = new AssetManager();
+
+        // Android hands the phone's back button to the activity; MAUI's activity pops the page on top.
+        public virtual void OnBackPressed()
+        {
+            Microsoft.Maui.Controls.Application.Current.MainPage.Navigation.PopAsync(false);
+        }
     }
 }
 

@@ -10,6 +10,7 @@ public class QuizPageViewModel : ViewModel
     Shared.Model.SqlEntities.G? g;
     LevelSelectPage levelSelectPage;
     bool isCramLesson = false;
+    QuizModel quizModel;
 
     public QuizPageViewModel(INavigation navigation, Shared.Model.SqlEntities.G g) : base(navigation)
     {
@@ -22,17 +23,17 @@ public class QuizPageViewModel : ViewModel
 
         if (Global.IsKanji)
         {
-            new KanjiCramQuizModel(this, g.pk).QuizDone += QuizDone;
+            (quizModel = new KanjiCramQuizModel(this, g.pk)).QuizDone += QuizDone;
             Global.ActivityLogger.LogPageSegue(loggerViewDescription, "contructing 20");
         }
         else if (this.GroupIsKanaLesson(g))
         {
-            new KanaCramQuizModel(this, g.id).QuizDone += QuizDone;
+            (quizModel = new KanaCramQuizModel(this, g.id)).QuizDone += QuizDone;
             Global.ActivityLogger.LogPageSegue(loggerViewDescription, "contructing 30");
         }
         else if (g.gType == "n1")
         {
-            new N1QuizModel(this, g.id).QuizDone += QuizDone;
+            (quizModel = new N1QuizModel(this, g.id)).QuizDone += QuizDone;
             Global.ActivityLogger.LogPageSegue(loggerViewDescription, "contructing 31");
         }
 
@@ -44,7 +45,7 @@ public class QuizPageViewModel : ViewModel
     {
         loggerViewDescription = "Review review all: " + reviewAllMode;
 
-        new ReviewQuizModel(this, reviewProgs, reviewAllMode).QuizDone += QuizDone;
+        (quizModel = new ReviewQuizModel(this, reviewProgs, reviewAllMode)).QuizDone += QuizDone;
         Global.ActivityLogger.LogPageSegue(loggerViewDescription, "contructing 40");
     }
 
@@ -52,7 +53,7 @@ public class QuizPageViewModel : ViewModel
     {
         loggerViewDescription = "Custom review";
 
-        new ReviewQuizModel(this, reviewProgs, true).QuizDone += QuizDone;
+        (quizModel = new ReviewQuizModel(this, reviewProgs, true)).QuizDone += QuizDone;
         Global.ActivityLogger.LogPageSegue(loggerViewDescription, "contructing 40");
     }
 
@@ -218,6 +219,11 @@ public class QuizPageViewModel : ViewModel
         });
     }
 
+
+    public override void CodeToRunBeforePoppingView()
+    {
+        quizModel?.RunCodeBeforeQuizIsClosedViaBackButton();
+    }
 
     bool GroupIsKanaLesson(G g)
     {
