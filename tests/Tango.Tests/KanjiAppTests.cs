@@ -77,7 +77,7 @@ namespace Tango.Tests
             var asked = new List<string>();
             var views = new HashSet<Type>();
             var wrongGiven = false;
-            while (WaitForQuestion(app) is View question)
+            while (app.WaitForQuestion() is View question)
             {
                 views.Add(question.GetType());
                 if (question is KanjiShowView && app.WaitFor(s => s.Contains("label \"")).Contains("label \"先\"") && !asked.Contains("先生"))
@@ -118,7 +118,7 @@ namespace Tango.Tests
             app.TapWhenShown("\"Lesson 61\"");
 
             var asked = new List<Type>();
-            while (WaitForQuestion(app) is View question)
+            while (app.WaitForQuestion() is View question)
             {
                 asked.Add(question.GetType());
                 Answer(app, words, w => asked.Count == 2);
@@ -181,7 +181,7 @@ namespace Tango.Tests
                 app.TapWhenShown("Start Review");
                 var words = DB.GetAllWordsOnce().GetAwaiter().GetResult();
                 var asked = new List<string>();
-                while (WaitForQuestion(app) != null)
+                while (app.WaitForQuestion() != null)
                 {
                     asked.Add(Answer(app, words, w => false).Word.KJ);
                 }
@@ -236,7 +236,7 @@ namespace Tango.Tests
             app.TapWhenShown("Review Past Due");
             var words = DB.GetAllWordsOnce().GetAwaiter().GetResult();
             var asked = new List<(string, Type, bool)>();
-            while (WaitForQuestion(app) is View question)
+            while (app.WaitForQuestion() is View question)
             {
                 var (word, wrong) = Answer(app, words, w => w.KJ == "学生");
                 asked.Add((word.KJ, question.GetType(), wrong));
@@ -413,19 +413,6 @@ namespace Tango.Tests
         }
 
 
-        static View CurrentQuestion(TangoApp app) => (app.Page?.BindingContext as QuizPageViewModel)?.QuestionAnswerView;
-
-        // The question on the quiz page, or null when the quiz has closed.
-        static View WaitForQuestion(TangoApp app)
-        {
-            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != null);
-            return CurrentQuestion(app);
-        }
-
-        static void WaitForNext(TangoApp app, View answered)
-        {
-            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
-        }
 
         static List<(int N, string Text)> Labels(string screen) => Regex.Matches(screen, @"^\s*\[(\d+)\] label ""(.*)""\s*$", RegexOptions.Multiline)
             .Select(m => (int.Parse(m.Groups[1].Value), m.Groups[2].Value)).ToList();
@@ -436,11 +423,11 @@ namespace Tango.Tests
         // returns the word asked and whether a wrong answer was given. Words are told by the English or kanji shown.
         static (W Word, bool Wrong) Answer(TangoApp app, List<W> words, Func<W, bool> wrongFor)
         {
-            var question = CurrentQuestion(app);
+            var question = app.CurrentQuestion;
             var wrong = false;
             W word = null;
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (app.Page is QuizPage && CurrentQuestion(app) == question)
+            while (app.Page is QuizPage && app.CurrentQuestion == question)
             {
                 var screen = app.Render();
                 Assert.True(clock.ElapsedMilliseconds < 20000, "the question did not end:\n" + screen);

@@ -73,8 +73,8 @@ namespace Tango.Tests
             while (true)
             {
                 var answered = view;
-                var screen = app.WaitFor(s => !(app.Page is QuizPage) || (CurrentQuestion(app) ?? answered) != answered);
-                view = CurrentQuestion(app);
+                var screen = app.WaitFor(s => !(app.Page is QuizPage) || (app.CurrentQuestion ?? answered) != answered);
+                view = app.CurrentQuestion;
                 if (!(app.Page is QuizPage))
                 {
                     break;
@@ -236,10 +236,10 @@ namespace Tango.Tests
             Assert.Contains("marks 278,42 278,336", app.Render());
             DrawStroke(app, writingView, strokes[1]);
             DrawStroke(app, writingView, strokes[2]);
-            var view = CurrentQuestion(app);
+            var view = app.CurrentQuestion;
             app.TapWhenShown("label \"OK\"");
-            WaitForNext(app, view);
-            Assert.Equal("나", ((KanaDrawViewModel)CurrentQuestion(app).BindingContext).HintChar);
+            app.WaitForNext(view);
+            Assert.Equal("나", ((KanaDrawViewModel)app.CurrentQuestion.BindingContext).HintChar);
         }
 
         [Fact]
@@ -390,20 +390,6 @@ namespace Tango.Tests
         }
 
 
-        static View CurrentQuestion(TangoApp app) => (app.Page?.BindingContext as QuizPageViewModel)?.QuestionAnswerView;
-
-        // The question on the quiz page, or null when the quiz has closed.
-        static View WaitForQuestion(TangoApp app)
-        {
-            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != null);
-            return CurrentQuestion(app);
-        }
-
-        // Until the quiz shows another question or closes (the next question may follow a short delay).
-        static void WaitForNext(TangoApp app, View answered)
-        {
-            app.WaitFor(s => !(app.Page is QuizPage) || CurrentQuestion(app) != answered);
-        }
 
         // The number of the first item whose line holds the text, in a screen just rendered.
         static int Number(string screen, string text)
@@ -451,14 +437,14 @@ namespace Tango.Tests
         // Answers the review question shown (self-grade K->E or four-choice E->K); returns the character and its direction.
         static (K, bool) AnswerReview(TangoApp app, bool correctly)
         {
-            var view = WaitForQuestion(app);
+            var view = app.WaitForQuestion();
             Assert.NotNull(view);
             if (view is SelfGradeKoreanKToEView)
             {
                 var k = Kana(((SelfGradeKoreanKToEViewModel)view.BindingContext).QuestionString);
                 app.TapWhenShown("Show Answer");
                 app.TapWhenShown(correctly ? "Answered Correctly" : "Answered Incorrectly");
-                WaitForNext(app, view);
+                app.WaitForNext(view);
                 return (k, false);
             }
             var vm = (KanaFourButtonViewModel)view.BindingContext;
@@ -469,7 +455,7 @@ namespace Tango.Tests
                 app.Screen.Tap(Number(screen, $"label \"{new[] { vm.Button1Text, vm.Button2Text, vm.Button3Text }.First(t => t != vm.CorrectText)}\""));
             }
             app.Screen.Tap(Number(screen, $"label \"{vm.CorrectText}\""));
-            WaitForNext(app, view);
+            app.WaitForNext(view);
             return (Kana(vm.CorrectText), true);
         }
 

@@ -6,6 +6,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Hosting;
 using Shared;
+using Shared.Pages.Quizzes;
 using Shared.Server;
 using TangoServer;
 
@@ -59,6 +60,19 @@ namespace Tango.Tests
                 Thread.Sleep(50);
             }
         }
+
+        // The question on the quiz page, or null where there is none.
+        public View CurrentQuestion => (Page?.BindingContext as QuizPageViewModel)?.QuestionAnswerView;
+
+        // The question on the quiz page, or null when the quiz has closed.
+        public View WaitForQuestion()
+        {
+            WaitFor(s => !(Page is QuizPage) || CurrentQuestion != null);
+            return CurrentQuestion;
+        }
+
+        // Until the quiz shows another question or closes (the next question may follow a short delay).
+        public void WaitForNext(View answered) => WaitFor(s => !(Page is QuizPage) || CurrentQuestion != answered);
 
         public void TapWhenShown(string text)
         {
