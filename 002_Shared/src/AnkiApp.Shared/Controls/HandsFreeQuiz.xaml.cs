@@ -157,6 +157,11 @@ namespace Shared.Controls
         {
             double w = Global.IsTablet ? (this.width * .6666666666666666) : (this.width * .8571428571428571);
             double x = (this.width - w) / 2;
+            if (startStopButton != null)
+            {
+                AbsoluteLayout.SetLayoutBounds(startStopButton, new Rect(x, startButtonLocation, w, startStopButtonHeight));
+                return;
+            }
             startStopButton = new MyButton();
             startStopButton.BackgroundColor = Theme.ButtonBackgroundColor;
             startStopButton.Text = "Start";
