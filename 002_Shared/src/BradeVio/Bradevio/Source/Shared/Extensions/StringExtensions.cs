@@ -35,6 +35,6 @@ public static class StringExtensions
 		}
 
 		var si = new System.Globalization.StringInfo(str);
-		return si.SubstringByTextElements(startInt, length);
+		return si.SubstringByTextElements(startInt, System.Math.Min(length, si.LengthInTextElements - startInt));
 	}
 }
