@@ -212,6 +212,7 @@ public class Global
 	public static void SetHandlers(IMauiHandlersCollection handlers)
 	{
 
+#if __ANDROID__
 		Microsoft.Maui.Handlers.EntryHandler.Mapper.AppendToMapping("NoUnderline", (h, v) =>
 		{
 			h.PlatformView.BackgroundTintList = global::Android.Content.Res.ColorStateList.ValueOf(global::Android.Graphics.Color.Transparent);
@@ -221,6 +222,7 @@ public class Global
 		{
 			h.PlatformView.BackgroundTintList = global::Android.Content.Res.ColorStateList.ValueOf(global::Android.Graphics.Color.Transparent);
 		});
+#endif
 
 #if __ANDROID__
 		handlers.AddHandler(typeof(Controls.WriteView), typeof(Shared.Platforms.Android.Renderers.WriteViewRenderer));
