@@ -39,7 +39,7 @@ namespace Shared.Platforms.Android
 
 		public bool AudioFileExists(string fileName)
 		{
-			return File.Exists("AudioFiles/"+fileName);
+			return CanPlayMp3(fileName);
 		}
 
 		
