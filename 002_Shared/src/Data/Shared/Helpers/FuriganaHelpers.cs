@@ -77,6 +77,11 @@ public static class FuriganaHelper
 			returnList.Add(new FuriganaData(kanjiHold, kanaHold, currentColor));
 			currentColor = baseColor;
 		}
+		else if ( ! string.IsNullOrEmpty(kanaHold))
+		{
+			returnList.Add(new FuriganaData("", kanaHold, currentColor));
+			currentColor = baseColor;
+		}
 		return returnList;
 	}
 
