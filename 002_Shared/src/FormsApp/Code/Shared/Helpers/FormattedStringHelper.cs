@@ -41,9 +41,10 @@ namespace Shared.Helpers
                     //color marker found
                     var firtString = data.Substring(0, firstMarkerIndex);
                     var firstMarkerChar = data.Substring(firstMarkerIndex, 1);
-                    var lastMarkerIndex = data.IndexOf(GetEndChar(firstMarkerChar), StringComparison.Ordinal);
+                    var lastMarkerIndex = data.IndexOf(GetEndChar(firstMarkerChar), firstMarkerIndex + 1, StringComparison.Ordinal);
+                    if (lastMarkerIndex == -1) lastMarkerIndex = data.Length;
                     var colorString = data.Substring(firstMarkerIndex + 1, lastMarkerIndex - firstMarkerIndex - 1);
-                    data = data.Substring(lastMarkerIndex + 1);
+                    data = lastMarkerIndex < data.Length ? data.Substring(lastMarkerIndex + 1) : "";
 
                     var span1 = new Microsoft.Maui.Controls.Span();
                     span1.TextColor = color;
