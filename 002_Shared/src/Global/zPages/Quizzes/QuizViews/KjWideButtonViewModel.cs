@@ -309,6 +309,7 @@ namespace Shared.Pages.Quizzes.QuizViews
                     {
                         firstSelection = false;
                         SetUIForMode(mode);
+                        LoadOptionsFireAndForget();
                     }
                 });
             }
