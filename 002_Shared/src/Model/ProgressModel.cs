@@ -103,6 +103,8 @@ namespace Shared.Model
         public static async Task InitializeProgressForW(W w, bool initKToE = true)
         {
             Prog prog = await DB.GetProg(w.PROG).ConfigureAwait(false);
+            if (prog == null)
+                return;
 
             if (prog.LEVEL_NUM <= 0)
             {
