@@ -284,6 +284,10 @@ public class CordEditorViewModel : ViewModel
 
 	public void TouchMoved(Cord cord)
 	{
+		if (this.currentPoint == null)
+		{
+			return;
+		}
 		if (this.firstMoveForCurrentDot)
 		{
 			this.currentPoint.X = cord.xDouble;
@@ -332,6 +336,10 @@ public class CordEditorViewModel : ViewModel
 
 	private void SelectNextDot()
 	{
+		if ((this.currentLine == null) || (this.currentPoint == null))
+		{
+			return;
+		}
 		// if we are at the start point, change it to the end point (or first mid point)
 		if (((this.currentPoint == this.currentLine.StartPoint) && (this.currentLine.MidPoints.Count == 0)) || 
 		    ((this.currentPoint.CordType == CordType.Mid) && (this.currentLine.MidPoints.IndexOf(this.currentPoint) == this.currentLine.MidPoints.Count - 1)))
