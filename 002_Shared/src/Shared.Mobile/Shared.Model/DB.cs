@@ -591,10 +591,10 @@ namespace Shared.Model {
         {
             var allKanas = await GetKanas().ConfigureAwait(false);
 
-            allKanas.ForEach(async o =>
+            foreach (var o in allKanas)
             {
-                await ProgressModel.GetOrAddProgForK(o);
-            });
+                await ProgressModel.GetOrAddProgForK(o).ConfigureAwait(false);
+            }
         }
 
         public static Task<List<Prog>> GetProgs()
@@ -1089,7 +1089,7 @@ namespace Shared.Model {
 
             await ExecuteAsync($"ALTER TABLE {tableName} RENAME TO old_{tableName};").ConfigureAwait(false);
             await ExecuteAsync($"CREATE TABLE {tableName} (id INTEGER PRIMARY KEY AUTOINCREMENT, {columnList});").ConfigureAwait(false);
-            await ExecuteAsync($"INSERT INTO {tableName} SELECT * FROM old_{tableName};").ConfigureAwait(false);
+            await ExecuteAsync($"INSERT INTO {tableName} SELECT {(alreadyHasId ? "*" : "NULL, *")} FROM old_{tableName};").ConfigureAwait(false);
             await ExecuteAsync($"DROP TABLE old_{tableName}").ConfigureAwait(false);
         }
 
@@ -1104,11 +1104,11 @@ namespace Shared.Model {
                 return;
             }
             
-            await ExecuteAsync($"ALTER TABLE {tableName} RENAME TO old_{tableName};").ConfigureAwait(false);
-
             var column = columnInfos.Where(o => o.name == columnName).FirstOrDefault();
             if (column != null)
             {
+                await ExecuteAsync($"ALTER TABLE {tableName} RENAME TO old_{tableName};").ConfigureAwait(false);
+
                 column.type = newType;
                 string columnDataString = GenerateColumnDataStringFromColumnInfos(columnInfos);
                 await ExecuteAsync($"CREATE TABLE {tableName}({columnDataString})");
@@ -1126,7 +1126,9 @@ namespace Shared.Model {
             string separator = "";
             columnInfos.ForEach(o => {
                 var notNull = o.notnull == 1 ? " NOT NULL" : "";
-                returnString = returnString + $"{separator}{o.name} {o.type}{notNull}";
+                var defaultVal = o.dfflt_value != null ? $" DEFAULT {o.dfflt_value}" : "";
+                var primaryKey = o.pk == 1 ? " PRIMARY KEY" : "";
+                returnString = returnString + $"{separator}{o.name} {o.type}{notNull}{defaultVal}{primaryKey}";
                 separator = ", ";
             });
 
