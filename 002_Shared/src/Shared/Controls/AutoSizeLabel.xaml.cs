@@ -96,6 +96,11 @@ public partial class AutoSizeLabel : ContentView
             propertyName == "FontHeightPercent" ||
             propertyName == "FontWidthPercent")
         {
+            if (propertyName != "Width" && propertyName != "Height")
+            {
+                countSinceRecent = 0;
+            }
+
             if (!String.IsNullOrEmpty(LabelText))
             {
                 Console.WriteLine("maxFont: LabelText: " + LabelText + " " + propertyName);
