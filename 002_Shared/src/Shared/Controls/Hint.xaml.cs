@@ -337,6 +337,7 @@ namespace Shared.Controls
                 HintAbsoluteLayoutView.Children.Add (playButtonSurroundView);
 
                 PlayButton playButton = new PlayButton ();
+                playButton.ButtonHit = new Command (() => PlayButtonHit (playButton, EventArgs.Empty));
                 playButtonSurroundRect = new Rect (buttonCenterSubtractionX, buttonCenterSubtractionY, Play_Button_Width, Play_Button_Width);
                 AbsoluteLayout.SetLayoutBounds (playButton, playButtonSurroundRect);
                 HintAbsoluteLayoutView.Children.Add (playButton);
@@ -516,7 +517,7 @@ namespace Shared.Controls
 
                                     Label la = new Label {
                                         MaxLines = 40,
-                                        FormattedText = FormattedStringHelper.GetFormattedString (text, Global.EnglishFont, 20, Microsoft.Maui.Graphics.Color.FromRgb (20, 20, 20))
+                                        FormattedText = FormattedStringHelper.GetFormattedString (text, Global.EnglishFont, fontSize, Microsoft.Maui.Graphics.Color.FromRgb (20, 20, 20))
                                     };
 
                                     la.Margin = new Thickness (20, 0);
@@ -754,7 +755,7 @@ namespace Shared.Controls
                     double startXAdd = secondColumnWidth * 0.4;
 
                     double startX = startXOfBackground + firstColumnWidth;
-                    double startX2 = useWidth;
+                    double startX2 = startX + useWidth;
                     double startStartY = startY;
                     startY = AddExampleRow (before + afters [0], startX, useWidth, startStartY, heightPerPercent, 100, true);
                     AddExampleRow (before + afters [1], startX2, startXAdd, startStartY, heightPerPercent, 100, false);
@@ -861,7 +862,7 @@ namespace Shared.Controls
                 AbsoluteLayout.SetLayoutBounds (image, frelm);
                 HintAbsoluteLayoutView.Children.Add (image);
 
-                realStartY += thisHeight;
+                realStartY = startY;
             } else  if (label == "splitLine") {
                     double splitLineWidthMult = .95;
 
@@ -875,7 +876,7 @@ namespace Shared.Controls
                 AbsoluteLayout.SetLayoutBounds (splitLine, frelm);
                 HintAbsoluteLayoutView.Children.Add (splitLine);
 
-                realStartY += pointsHeight;
+                realStartY = startY;
             } else {
                 realStartY = startY;
 
