@@ -32,6 +32,8 @@ public partial class ImageInstruction : ContentView
 
     double cornerRadius;
 
+    int drawGeneration;
+
     double BACKGROUND_CORNER_RADIUS = 12;
 
 
@@ -67,6 +69,7 @@ public partial class ImageInstruction : ContentView
     private void Draw()
     {
         AbsoluteLayoutView.Children.Clear();
+        drawGeneration++;
 
         cornerRadius = BACKGROUND_CORNER_RADIUS;
 
@@ -230,12 +233,16 @@ public partial class ImageInstruction : ContentView
 
         
 
+        var generation = drawGeneration;
         Task.Run(async () =>
         {
             // show ok button after 4 secs
             await Task.Delay(4 * 1000);
             MainThread.BeginInvokeOnMainThread(() =>
             {
+                if (generation != drawGeneration)
+                    return;
+
                 var button = new Button
                 {
                     Text = "OK",
