@@ -101,7 +101,7 @@ public partial class MyButton : ContentView
 
         if (width is > 0 && height is > 0)
         {
-            if (!allreadyInitialized)
+            if (!allreadyInitialized || this.width != width || this.height != height)
             {
                 this.width = width;
                 this.height = height;
@@ -163,6 +163,9 @@ public partial class MyButton : ContentView
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
+                if (backButton is not null) AbsoluteLayoutView.Children.Remove(backButton);
+                if (label is not null) AbsoluteLayoutView.Children.Remove(label);
+                if (topButton is not null) AbsoluteLayoutView.Children.Remove(topButton);
                 backButton = new Button();
                 backButton.Background = ButtonColor;
                 backButton.CornerRadius = CornerRadius;
