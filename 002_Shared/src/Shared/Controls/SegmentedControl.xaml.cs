@@ -38,7 +38,9 @@ public partial class SegmentedControl : ContentView
 
         if (propertyName == "Width" ||
             propertyName == "Height" || propertyName == "OptionsCSV" ||
-            propertyName == "BackgroundColor")
+            propertyName == "BackgroundColor" || propertyName == "Rows" ||
+            propertyName == "SelectedText" || propertyName == "BackLabelTextColor" ||
+            propertyName == "SelectedLabelTextColor" || propertyName == "SelectionBackgroundColor")
         {
             if (Height > -1 && Width > -1)
             {
@@ -224,6 +226,8 @@ public partial class SegmentedControl : ContentView
         {
             LabelAbsoluteLayoutView.Children.Remove(selectionBoxView);
         }
+        InitialSelectionX = -1;
+        InitialSelectionY = -1;
         double x = GetRelativeXPositionForSelection(selectedPosition);
         double y = GetRelativeYPositionForSelection(selectedPosition);
         selectionBoxView = new()
@@ -321,6 +325,7 @@ public partial class SegmentedControl : ContentView
     public static readonly BindableProperty SelectLabelTextColorProperty = BindableProperty.Create("SelectedLabelTextColor",
     typeof(Color), typeof(SegmentedControl), new Color(226, 226, 228),
     BindingMode.OneWay, propertyChanged: SelectLabelTextColorPropertyChanged);
+    public static readonly BindableProperty SelectedLabelTextColorProperty = SelectLabelTextColorProperty;
     private static void SelectLabelTextColorPropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
         var page = (SegmentedControl)bindable;
