@@ -44,6 +44,7 @@ namespace Shared.Controls
             {
                 string cordsData = $"Char: {character}, Cords: {cords}";
                 ServerHelper.SendCommentFireAndForget("Error AFEDUJ", $"Strokes.Count == 0, {cordsData}");
+                return default;
             }
             if (currentStrokeIndex >= strokes.Count)
             {

@@ -401,6 +401,10 @@ public partial class DrawView : ContentView
             this.ClearDots();
 
             var stroke = this.model.GetCurrentStroke();
+            if (stroke == null)
+            {
+                return;
+            }
             DrawDot(stroke.StartCord, CordType.Start);
             DrawDot(stroke.EndCord, CordType.End);
         }
