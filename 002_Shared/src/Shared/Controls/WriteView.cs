@@ -77,7 +77,10 @@ namespace Shared.Controls
             this.lineIndex = 0;
             this.midPointIndex = 0;
             this.pointType = PointType.Start;
-            this.currentPoint = lines[0].StartPoint;
+            if (lines.Count > 0)
+            {
+                this.currentPoint = lines[0].StartPoint;
+            }
             maxInApexDirection = 0;
             possibleApex = null;
         }
