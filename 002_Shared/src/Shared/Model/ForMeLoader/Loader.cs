@@ -17,6 +17,8 @@ public static class Loader
 
    public static async void Load()
    {
+      try
+      {
       await DB.ExecuteAsync("DELETE FROM G WHERE 1 = 1").ConfigureAwait(false);
       await DB.ExecuteAsync("DELETE FROM L WHERE 1 = 1").ConfigureAwait(false);
       await DB.ExecuteAsync("DELETE FROM PROG WHERE 1 = 1").ConfigureAwait(false);
@@ -38,6 +40,11 @@ public static class Loader
 
       // resync
       ServerProgressHelper.SyncFireAndForget();
+      }
+      catch (Exception e)
+      {
+         Console.WriteLine(e);
+      }
    }
 
    private static string Quote(string? value)
