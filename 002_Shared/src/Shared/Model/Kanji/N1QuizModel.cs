@@ -59,8 +59,20 @@ namespace Shared.Model
             {
                 AddCurrentQuestionToMissedQuestions();
             }
+            else
+            {
+                missedQuestions.Remove(currentQuestion);
+            }
 
-            currentQuestion = SetNextQuestion();
+            var nextQuestion = SetNextQuestion();
+
+            if (nextQuestion == null)
+            {
+                QuizDone?.Invoke(this, new EventArgs());
+                return;
+            }
+
+            currentQuestion = nextQuestion;
 
             Task.Run(async () =>
             {
@@ -89,6 +101,11 @@ namespace Shared.Model
             {
                 var otherQuestions = questions.Where(o => o != currentQuestion).ToList();
                 return otherQuestions[otherQuestions.Count - 1];
+            }
+
+            if (currentQuestionIndex + 1 >= questions.Count)
+            {
+                return null;
             }
 
             currentQuestionIndex++;
