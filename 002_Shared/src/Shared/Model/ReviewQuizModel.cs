@@ -266,6 +266,13 @@ namespace Shared.Model
             }
 
             await DB.DeleteProg(prog.id);
+
+            if (reviewAllMode)
+            {
+                reviewAllReviewDatas.RemoveAll(o => o.Prog.id == prog.id);
+            }
+
+            Next();
         }
 
         void NextReviewAll()
