@@ -21,6 +21,11 @@ namespace Shared.Pages.AppSpecific.Kanji
 
         public static void SetLearnedLists(List<Prog> allLearnedProgs)
         {
+            N5KanjiLearnedList = "";
+            N4KanjiLearnedList = "";
+            N3KanjiLearnedList = "";
+            N2KanjiLearnedList = "";
+            N1KanjiLearnedList = "";
             allLearnedProgs.ForEach((p) =>
             {
                 var kanji = p.CLOUDUNID;
