@@ -202,7 +202,7 @@ namespace Shared.Pages.AppSpecific.Kanji
             {
                 return new Command(() =>
                 {
-                    RunQAForRows(0, 15);
+                    RunQAForRows(57, 15);
                 });
             }
         }
@@ -335,7 +335,7 @@ namespace Shared.Pages.AppSpecific.Kanji
         {
             Task.Run(async () =>
             {
-                RowDatas.Clear();
+                MainThread.BeginInvokeOnMainThread(() => RowDatas.Clear());
                 List<KanjiListRowData> titleRows = new List<KanjiListRowData>
                 {
                     new KanjiListRowData("JLPT N5"),
@@ -365,7 +365,7 @@ namespace Shared.Pages.AppSpecific.Kanji
                     await Task.Delay(50);
                 }
                 var finalStuff = KanjiListMaker.GetRows(this, titleRows, firstSingleKjWords, allLearnedProgs, false);
-                RowDatas.AddRange(finalStuff);
+                MainThread.BeginInvokeOnMainThread(() => RowDatas.AddRange(finalStuff));
                 rowsToAdd = new List<KanjiListRowData>();
             });
 
@@ -378,7 +378,7 @@ namespace Shared.Pages.AppSpecific.Kanji
                 if (loading == false)
                 {
                     loading = true;
-                    RowDatas.Clear();
+                    MainThread.BeginInvokeOnMainThread(() => RowDatas.Clear());
                     var allWords = await DB.GetWords().ConfigureAwait(false);
                     var firstSingleKjWords = allWords.Where(o => o.FIRSTSINGLEKJ == 1).ToList();
                     var allLearnedProgs = await DB.GetLearnedProgs().ConfigureAwait(false);
@@ -497,8 +497,9 @@ namespace Shared.Pages.AppSpecific.Kanji
         {
             if (Global.IsIOS)
             {
-                RowDatas.AddRange(rowsToAdd);
+                var rows = rowsToAdd;
                 rowsToAdd = new List<KanjiListRowData>();
+                MainThread.BeginInvokeOnMainThread(() => RowDatas.AddRange(rows));
             }
         }
 
