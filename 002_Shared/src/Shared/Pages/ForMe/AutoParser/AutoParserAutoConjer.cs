@@ -157,9 +157,9 @@ namespace Shared.Pages.ForMe.AutoParser
                     NewWord(inWordNoEnding + SmallUEnding + tEnding + "ら", inWord.J, inWord.Eng, "when doing.. / after doing.."),
                     NewWord(inWordNoEnding + oDanEnding + "う", inWord.J, inWord.Eng, "volitional - let's do.."),
                     NewWord(inWordNoEnding + oDanEnding + "っ", inWord.J, inWord.Eng, "volitional casual - let's do.."),
-                    NewWord(inWordNoEnding + SmallUEnding + "ちゃう", inWord.J, inWord.Eng, "finish by accident casual (しまう but casual)"),
-                    NewWord(inWordNoEnding + SmallUEnding + "ちゃった", inWord.J, inWord.Eng, "finished by accident casual (しまう but casual)"),
-                    NewWord(inWordNoEnding + SmallUEnding + "ちゃったん", inWord.J, inWord.Eng, "finished by accident explanation casual (しまう but casual)")
+                    NewWord(inWordNoEnding + SmallUEnding + (teEnding == "で" ? "じゃう" : "ちゃう"), inWord.J, inWord.Eng, "finish by accident casual (しまう but casual)"),
+                    NewWord(inWordNoEnding + SmallUEnding + (teEnding == "で" ? "じゃった" : "ちゃった"), inWord.J, inWord.Eng, "finished by accident casual (しまう but casual)"),
+                    NewWord(inWordNoEnding + SmallUEnding + (teEnding == "で" ? "じゃったん" : "ちゃったん"), inWord.J, inWord.Eng, "finished by accident explanation casual (しまう but casual)")
                     };
         }
 
