@@ -24,11 +24,11 @@ namespace Shared.Pages.ForMe.JParser
 
         #endregion
 
-        public ICommand AddUVerbHit => new Command(() => { AddUVerb(); });
+        public ICommand AddUVerbHit => new Command(async () => { await Task.Run(() => AddUVerb()); });
 
-        public ICommand AddRuVerbHit => new Command(() => { AddRuVerb(); });
+        public ICommand AddRuVerbHit => new Command(async () => { await Task.Run(() => AddRuVerb()); });
 
-        public ICommand AddiAdjHit => new Command(() => { AddiAdj(); });
+        public ICommand AddiAdjHit => new Command(async () => { await Task.Run(() => AddiAdj()); });
 
         #region public
 
@@ -104,9 +104,9 @@ namespace Shared.Pages.ForMe.JParser
             VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{SmallUEnding}{teEnding}います", defKj, ConjEng, "Te-form continuous - Polite");
             VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{SmallUEnding}{teEnding}いません", defKj, ConjEng, "Te-form neg continuous - Polite");
             VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{SmallUEnding}{teEnding}いた", defKj, ConjEng, "Te-form past continuous");
-            VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{eDanEnding}なければいけません", defKj, ConjEng, "Must do - formal");
-            VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{eDanEnding}なきゃいけません", defKj, ConjEng, "Must do - semi-formal");
-            VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{eDanEnding}なきゃ", defKj, ConjEng, "Must do - short");
+            VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{aDanEnding}なければいけません", defKj, ConjEng, "Must do - formal");
+            VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{aDanEnding}なきゃいけません", defKj, ConjEng, "Must do - semi-formal");
+            VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{aDanEnding}なきゃ", defKj, ConjEng, "Must do - short");
             VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{aDanEnding}れる", defKj, ConjEng, "Passive");
             VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{aDanEnding}れて", defKj, ConjEng, "Passive て");
             VerifyWordInCloud(UVerbKjBeginning, UVerbKBeginning, $"{aDanEnding}れた", defKj, ConjEng, "Passive た");
