@@ -29,6 +29,7 @@ public class LessonSelectPageViewModel : ViewModel
     private string chartButtonTitle = string.Empty;
     private bool checkingProgressData;
     private bool checkingPastDue;
+    private bool progressLoopStopped;
 
     private bool pauseUiUpdates;
 
@@ -174,7 +175,7 @@ public class LessonSelectPageViewModel : ViewModel
 #nullable disable
             Task.Run(async () =>
             {
-                while (Global.IsProgressRefreshLoopRunning)
+                while (Global.IsProgressRefreshLoopRunning && !progressLoopStopped)
                 {
                     _ = ServerProgressHelper.SyncFireAndForget();
                     CheckReviewStatusFireAndForget();
@@ -296,7 +297,7 @@ public class LessonSelectPageViewModel : ViewModel
                 {
                     words.ForEach((w) =>
                     {
-                        if (DB.GetProg(w.PROG).GetAwaiter().GetResult().ETOK_LEVEL == 0) anyNeedsLearned = true;
+                        if (DB.GetProg(w.PROG).GetAwaiter().GetResult()?.ETOK_LEVEL == 0) anyNeedsLearned = true;
                     });
                 }
             }
@@ -388,6 +389,7 @@ public class LessonSelectPageViewModel : ViewModel
         didScrollToReadyToLearn = false;
         base.CodeToRunBeforePoppingView();
         Global.IsProgressRefreshLoopRunning = false;
+        progressLoopStopped = true;
     }
 
     public void CheckReviewStatusFireAndForget()
