@@ -49,7 +49,7 @@ namespace Shared.Model.SqlEntities
             {
                 return ProgType.gram;
             }
-            if (unid.StartsWith("k") && unid.Length == 2)
+            if (unid.StartsWith("k") && (unid.Length == 2 || unid.Length == 3))
             {
                 return ProgType.kana;
             }
