@@ -14,6 +14,8 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
 
+        public static Color Gray => new Color(unchecked((int)0xFF888888));
+
         public static implicit operator int(Color color)
         {
             return color.argb;

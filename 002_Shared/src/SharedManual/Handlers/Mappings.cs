@@ -18,7 +18,7 @@ public static class Mappings
             handler.PlatformView.SetSelectAllOnFocus(true);
             handler.PlatformView.SetRawInputType(InputTypes.TextFlagNoSuggestions);
             handler.PlatformView.SetPadding(10, 0, 10, 0);
-            ((EditText)handler.PlatformView).SetHintTextColor(Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.White));
+            ((EditText)handler.PlatformView).SetHintTextColor(Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.Gray));
         });
     }
 }
