@@ -10,6 +10,8 @@ public partial class Keyboard : ContentView
     HangulBuilder hangulBuilder;
 
     bool ShiftDown;
+
+    bool subCharsLoaded;
   
     public static readonly BindableProperty SubCharsProperty = BindableProperty.Create("SubChars", typeof(string), typeof(Keyboard), "", defaultBindingMode: BindingMode.OneWay, propertyChanged: SubCharsPropertyChanged);
 
@@ -47,7 +49,11 @@ public partial class Keyboard : ContentView
             ReturnButton.IsVisible = ReturnButtonVisible;
             DeleteButton.IsVisible = DeleteButtonVisible;
 
-            SubChars.ToList().ForEach(o => remainingChars.Add(o.ToString()));
+            if (!subCharsLoaded)
+            {
+                SubChars.ToList().ForEach(o => remainingChars.Add(o.ToString()));
+                subCharsLoaded = true;
+            }
 
             if (HighlightChars && remainingChars.Any())
             {
@@ -82,6 +88,7 @@ public partial class Keyboard : ContentView
 
     private void Reset()
     {
+        ShiftDown = false;
         Buttonㅂ.Text = "ㅂ";
         Buttonㅈ.Text = "ㅈ";
         Buttonㄷ.Text = "ㄷ";
