@@ -228,6 +228,7 @@ public partial class DrawView : ContentView
                 !string.IsNullOrEmpty(this.FontFamily) && !string.IsNullOrEmpty(this.HintChar) &&
                 !string.IsNullOrEmpty(this.Cords) && !string.IsNullOrEmpty(this.Rels))
             {
+                this.initialized = true;
                 Initialize();
             }
         }
@@ -235,7 +236,7 @@ public partial class DrawView : ContentView
 
     private void Initialize()
     {
-        Task.Run(() =>
+        MainThread.BeginInvokeOnMainThread(() =>
         {
             this.size = this.Width < this.Height ? this.Width : this.Height;
             this.xOffset = this.Width > this.Height ? (this.Width - this.Height) / 2 : 0;
