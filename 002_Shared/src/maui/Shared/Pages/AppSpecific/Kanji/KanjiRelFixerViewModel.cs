@@ -106,7 +106,7 @@ namespace Shared.Pages.AppSpecific.Kanji
 
         public ICommand AddRelButtonHit => new Command(async () =>
         {
-          var query = RelInputString.Trim();
+          var query = (RelInputString ?? "").Trim();
           if (query.EndsWith("w") || query.EndsWith("e") || query.EndsWith("s") || query.EndsWith("n"))
           {
               currentSelectedDirection = "s";
@@ -131,7 +131,7 @@ namespace Shared.Pages.AppSpecific.Kanji
             DeleteRelsForDirection();
             GetCurrentReqs().Add(relString);
             ClearHighlightedBlockViews();
-            ShowCurrentDot();
+            ShowConstraints();
             RelInputString = ""; 
         }
 
@@ -206,7 +206,7 @@ namespace Shared.Pages.AppSpecific.Kanji
             });
             
             ClearHighlightedBlockViews();
-            ShowCurrentDot();
+            ShowConstraints();
          }
 
         public ICommand UpButtonHit => new Command(() =>
