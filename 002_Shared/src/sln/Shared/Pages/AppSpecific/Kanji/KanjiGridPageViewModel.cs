@@ -269,7 +269,7 @@ namespace Shared.Pages.AppSpecific.Kanji
         {
             Task.Run(async () =>
             {
-                RowDatas.Clear();
+                MainThread.BeginInvokeOnMainThread(() => RowDatas.Clear());
 
                 var titleRows = new List<KanjiListRowData>()
                 {
@@ -307,7 +307,7 @@ namespace Shared.Pages.AppSpecific.Kanji
 
                 var kanjiLists = KanjiListMaker.GetRows(this, titleRows, firstSingleKjWords, allLearnedProgs, isCustomReviewMode);
 
-                RowDatas.AddRange(kanjiLists);
+                MainThread.BeginInvokeOnMainThread(() => RowDatas.AddRange(kanjiLists));
                 rowsToAdd = new List<KanjiListRowData>();
             });
         }
@@ -319,7 +319,7 @@ namespace Shared.Pages.AppSpecific.Kanji
                 if (loading == false)
                 {
                     loading = true;
-                    RowDatas.Clear();
+                    MainThread.BeginInvokeOnMainThread(() => RowDatas.Clear());
 
                     var allWords = await DB.GetWords().ConfigureAwait(false);
                     var firstSingleKjWords = allWords.Where(o => o.FIRSTSINGLEKJ == 1).ToList();
@@ -473,8 +473,9 @@ namespace Shared.Pages.AppSpecific.Kanji
         {
             if(Global.IsIOS)
             {
-                RowDatas.AddRange(rowsToAdd);
+                var rows = rowsToAdd;
                 rowsToAdd = new List<KanjiListRowData>();
+                MainThread.BeginInvokeOnMainThread(() => RowDatas.AddRange(rows));
             }
         }
 
