@@ -129,6 +129,26 @@ namespace Tango.Tests
         }
 
         [Fact]
+        public void ASelfGradedKanjiToKanaQuestionOffersItsEnglishChoicesOnceItsAnswerIsShown()
+        {
+            var app = Start("UPDATE SETTINGS SET WORDQUESTIONCOUNT = 2, AUDIOSPEED = 0, HANGULETOKANSWERFORMAT = 1, HANGULKTOEANSWERFORMAT = 0;" +
+                "INSERT INTO G(PK, ID, L, SORTORDER, TITLE, DETAILTITLE, ICONCHAR, GTYPE) VALUES(202, 202, 1, 62, 'Lesson 62', 'student', '学', 'word');" +
+                "INSERT INTO W(G, SORTORDER, J, KJ, K, ENG, FIRSTSINGLEKJ, PROG, AUDIOFILE) SELECT 202, 1, J, KJ, K, ENG, FIRSTSINGLEKJ, PROG, AUDIOFILE " +
+                "FROM W WHERE KJ = '学生' LIMIT 1; UPDATE W SET ID = PK WHERE G = 202;");
+            var words = DB.GetWords(202).GetAwaiter().GetResult();
+            app.Tap("JLPT N5");
+            app.TapWhenShown("\"Lesson 62\"");
+            while (app.WaitForQuestion() is not KjWideButtonView)
+            {
+                Answer(app, words, w => false);
+            }
+
+            // The reading shown, the English choices follow.
+            app.TapWhenShown("Show Answer");
+            app.WaitFor(s => s.Contains($"\"{words[0].ENG}\""));
+        }
+
+        [Fact]
         public void TheGridListsTheJlptKanjiColouredByWhatIsLearnedSearchesAndOpensDetailsOnlyWithItsWord()
         {
             var app = Start();
