@@ -233,6 +233,7 @@ namespace Tango.Tests
             var negative = Wait(ServerHelper.GetKanjiFixer_Jisho("書かない"));
             Assert.Equal(("かかない", "書く - write - Inf Neg"), (negative.K_BBSV, negative.MyAdd_Eng));
             Assert.Equal("書いて", Wait(ServerHelper.GetKanjiFixer_Jisho("書いて"))?.Kj_BBSV);
+            Assert.Equal("かかなきゃ", Wait(ServerHelper.GetKanjiFixer_Jisho("書かなきゃ"))?.K_BBSV);
             Assert.Equal(new[] { "本を" }, parser.UnknownWords);
 
             OpenNewJisho(app, parser);
@@ -321,7 +322,8 @@ namespace Tango.Tests
 
             Assert.Equal(("書[か]きます", "書[か]いて", "書[か]かない", "書[か]こう", "書[か]けば"),
                 (Form("書[か]く", "present formal"), Form("書[か]く", "て"), Form("書[か]く", "neg"), Form("書[か]く", "volitional - let's do.."), Form("書[か]く", "conditional - if you..")));
-            Assert.Equal(("飲[の]んで", "飲[の]んだ"), (Form("飲[の]む", "て"), Form("飲[の]む", "short past")));
+            Assert.Equal(("飲[の]んで", "飲[の]んだ", "飲[の]んじゃう"),
+                (Form("飲[の]む", "て"), Form("飲[の]む", "short past"), Form("飲[の]む", "finish by accident casual (しまう but casual)")));
             Assert.Equal("行[い]って", Form("行[い]く", "て"));
             Assert.Equal(("食[た]べます", "食[た]べない", "食[た]べられる"), (Form("食[た]べる", "present formal"), Form("食[た]べる", "neg"), Form("食[た]べる", "potential or passive")));
             Assert.Equal(("高[たか]くない", "高[たか]かった"), (Form("高[たか]い", "neg"), Form("高[たか]い", "past")));
