@@ -1,4 +1,4 @@
-// Stand-in for the Android view API that SharedManual/Handlers/Mappings.cs and Global.SetHandlers call (Android device API, absent here): nothing is drawn.
+// Stand-in for the Android view API that Handlers/Mappings.cs and Global.SetHandlers call (Android device API, absent here): nothing is drawn.
 namespace Android.Graphics
 {
     public readonly struct Color
