@@ -11,7 +11,7 @@ namespace Android.Runtime
 
 namespace _Microsoft.Android.Resource.Designer
 {
-    // Base of Shared.Resource (002_Shared/src/Shared/Resource.cs); the Android build generates its members.
+    // Base of Shared.Resource (Shared/src/Shared/Resource.cs); the Android build generates its members.
     public class Resource
     {
     }

@@ -1,8 +1,8 @@
 -- The packaged database (db.sqlite) that FileSystemHelper.GetDBPath() copies into the app data folder on first run.
--- Made with:  sqlite3 db.sqlite < db.sql   (in 001_KoreanTools/src/Korean/Resources/Raw)
+-- Made with:  sqlite3 db.sqlite < db.sql   (in KoreanTools/src/Korean/Resources/Raw)
 -- The tables hold no course: DB.Initialize runs the app's migrations (KoreanMigration / KanjiMigration), which fill
 -- L, G, K, W, PROG and Hint.  Column names are spelled as the code spells them; the sqlite-net entities are in
--- 002_Shared/src/Shared/SharedProgram/Model/SqlEntities.  Dates are stored as ticks (storeDateTimeAsTicks).
+-- Shared/src/Shared/SharedProgram/Model/SqlEntities.  Dates are stored as ticks (storeDateTimeAsTicks).
 -- The PK columns of L, G, K and W are rowids without AUTOINCREMENT: the migrations insert without a PK, then
 -- refer to the rows by PK (a deleted PK is reused) and copy it to ID ("UPDATE G SET ID = PK").
 
