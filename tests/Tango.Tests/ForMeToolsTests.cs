@@ -25,7 +25,7 @@ using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
-    // The ForMe tools of issue 9 (second half): the cord editor, the auto parser, the Kanji data tools, the J-Parser
+    // The ForMe tools, part two: the cord editor, the auto parser, the Kanji data tools, the J-Parser
     // pages and the pages nothing opens, driven as the text screen drives them, with the server stand-in started in
     // this process and its data put in first. The Kanji tools run in the Kanji app (the ForMe app has no words), with
     // admin mode on (it shows the details page's QA and Rels buttons).

@@ -19,7 +19,7 @@ using Point = Microsoft.Maui.Graphics.Point;
 
 namespace Tango.Tests
 {
-    // The Kanji app (issue 8): levels and sub-levels, cram lessons, the kanji grid, kanji details and reviews,
+    // The Kanji app: levels and sub-levels, cram lessons, the kanji grid, kanji details and reviews,
     // driven as the text screen drives them, then the rules under them. Rows a job needs (a higher level, stroke data,
     // the word the grid's details wait for) are added to the database as input.
     public class KanjiAppTests

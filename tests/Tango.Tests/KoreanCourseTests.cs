@@ -12,7 +12,7 @@ using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
-    // The Korean course (issue 6): levels, lessons, cram quizzes, hints, reviews, the stroke reminder and audio,
+    // The Korean course: levels, lessons, cram quizzes, hints, reviews, the stroke reminder and audio,
     // driven as the text screen drives them. Settings a job is not about are set in the database as input.
     public class KoreanCourseTests
     {

@@ -11,7 +11,7 @@ using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
-    // The jobs that go through the app's server (issue 5), driven as the text screen drives them, with the server
+    // The jobs that go through the app's server, driven as the text screen drives them, with the server
     // stand-in started in this process. Settings a job is not about (and the purchase Cloud Backup asks for) are
     // set in the database as input. The tests stay on one thread (no await): the screen tells the app's background
     // work by the busy pool threads.

@@ -13,7 +13,7 @@ using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
-    // Hangul charts, Settings, buying a level and going premium (issue 7), driven as the text screen drives them.
+    // Hangul charts, Settings, buying a level and going premium, driven as the text screen drives them.
     // The monetization strategy is read from SETTINGS.MONETIZATIONTYPEINDEX as the app starts (1 Paywall,
     // 2 Ads, 0 None); the Korean app sells nothing on Android, so its ads run with the platform set to iOS.
     public class SettingsAndPurchaseTests
