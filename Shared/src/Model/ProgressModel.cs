@@ -196,8 +196,8 @@ namespace Shared.Model
                     ? (DateTime.Now - prog.ETOK_PASS).TotalMinutes
                     : 1;
                 double useMins = currentMins > mins ? currentMins * 3 : mins;
-                double addToUseMips = GetRandomizerMultiplier();
-                useMins *= addToUseMips;
+                double randomizerMultiplier = GetRandomizerMultiplier();
+                useMins *= randomizerMultiplier;
                 prog.ETOK_LEVEL = 1;
                 prog.ETOK_PASS = DateTime.Now;
                 prog.ETOK_NEXTR = DateTime.Now.AddMinutes(useMins);
@@ -209,8 +209,8 @@ namespace Shared.Model
                     ? (DateTime.Now - prog.KTOE_PASS).TotalMinutes
                     : 1;
                 double useMins = currentMins > mins ? currentMins * 3 : mins;
-                double addToUseMips = GetRandomizerMultiplier();
-                useMins *= addToUseMips;
+                double randomizerMultiplier = GetRandomizerMultiplier();
+                useMins *= randomizerMultiplier;
                 prog.KTOE_LEVEL = 1;
                 prog.KTOE_PASS = DateTime.Now;
                 prog.KTOE_NEXTR = DateTime.Now.AddMinutes(useMins);

@@ -526,8 +526,8 @@ namespace SharedClasses
             string returnString = "";
             if (shortMode)
             {
-                var noKaninstr = o.NoKanji ? " NO KANJI" : "";
-                returnString += $"({o.Frequency}) - {o.Reading}{noKaninstr} ===>";
+                var noKanjiStr = o.NoKanji ? " NO KANJI" : "";
+                returnString += $"({o.Frequency}) - {o.Reading}{noKanjiStr} ===>";
                 o.SpecificKanjiReadings.ForEach(oo =>
                 {
                     returnString += " (specific reading: " + oo + ")";
@@ -543,9 +543,9 @@ namespace SharedClasses
             }
             else
             {
-                var noKaninstr = o.NoKanji ? " NO KANJI" : "";
+                var noKanjiStr = o.NoKanji ? " NO KANJI" : "";
 
-                returnString += $"({o.Frequency}) - {o.Reading}{noKaninstr}\n";
+                returnString += $"({o.Frequency}) - {o.Reading}{noKanjiStr}\n";
                 o.SpecificKanjiReadings.ForEach(oo =>
                 {
                     returnString += "      specific reading: " + oo + "\n";

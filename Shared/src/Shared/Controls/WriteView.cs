@@ -14,8 +14,8 @@ namespace Shared.Controls
     public class WriteView : Image
     {
         List<Line> lines = new List<Line>();
-        const int FundgeFactor = 100;
-        const int SameLineFundgeFactor = 30;
+        const int FudgeFactor = 100;
+        const int SameLineFudgeFactor = 30;
         public double XOffSet;
         public double YOffSet;
         public Action ClearStrokes;
@@ -115,7 +115,7 @@ namespace Shared.Controls
             {
                 if (possibleApex != null)
                 {
-                    Console.WriteLine($"y: {cord.y}  possible Apex: {possibleApex.y}  maxInApex: {maxInApexDirection}    including fudge: {FundgeFactor} |  {cord.y} > ");
+                    Console.WriteLine($"y: {cord.y}  possible Apex: {possibleApex.y}  maxInApex: {maxInApexDirection}    including fudge: {FudgeFactor} |  {cord.y} > ");
                 }
 
                 bool foundApex = false;
@@ -187,33 +187,33 @@ namespace Shared.Controls
                 string line2 = checkPoint.LineNum;
 
                 //to get around the problem of being on the start and end points on the same line
-                int fundgeFactor = line1 == line2 ? SameLineFundgeFactor : FundgeFactor;
+                int fudgeFactor = line1 == line2 ? SameLineFudgeFactor : FudgeFactor;
 
                 switch (lastChar)
                 {
                     case "n":
-                        if (cord.y > checkPoint.Cord.y + fundgeFactor)
+                        if (cord.y > checkPoint.Cord.y + fudgeFactor)
                         {
                             RaiseErrorMessage(currentPoint, checkPoint, lastChar);
                             return false;
                         }
                         break;
                     case "s":
-                        if (cord.y < checkPoint.Cord.y - fundgeFactor)
+                        if (cord.y < checkPoint.Cord.y - fudgeFactor)
                         {
                             RaiseErrorMessage(currentPoint, checkPoint, lastChar);
                             return false;
                         }
                         break;
                     case "w":
-                        if (cord.x > checkPoint.Cord.x + fundgeFactor)
+                        if (cord.x > checkPoint.Cord.x + fudgeFactor)
                         {
                             RaiseErrorMessage(currentPoint, checkPoint, lastChar);
                             return false;
                         }
                         break;
                     case "e":
-                        if (cord.x < checkPoint.Cord.x - fundgeFactor)
+                        if (cord.x < checkPoint.Cord.x - fudgeFactor)
                         {
                             RaiseErrorMessage(currentPoint, checkPoint, lastChar);
                             return false;

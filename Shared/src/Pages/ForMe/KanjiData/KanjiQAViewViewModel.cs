@@ -18,7 +18,7 @@ namespace Shared.Pages.ForMe.KanjiData;
 
 public class KanjiQAViewViewModel : ViewModel
 {
-    public RangeObservableCollection<KanjiUnlockedWordRowData>  UnloackedWordRowDatas { get;} =  new RangeObservableCollection<KanjiUnlockedWordRowData>();
+    public RangeObservableCollection<KanjiUnlockedWordRowData>  UnlockedWordRowDatas { get;} =  new RangeObservableCollection<KanjiUnlockedWordRowData>();
     private int jlptLevel;
     private bool loadingDontUpdateServer;
     
@@ -111,7 +111,7 @@ public class KanjiQAViewViewModel : ViewModel
     {
         MainThread.BeginInvokeOnMainThread(() =>
         {
-            UnloackedWordRowDatas.Clear();
+            UnlockedWordRowDatas.Clear();
             IsQAViewVisible = false;
             IsStrokeViewVisible = false;
             IsRelsViewVisible = false;
@@ -213,7 +213,7 @@ public class KanjiQAViewViewModel : ViewModel
         set => Set(ref unlockedWordLevelText, value);
     }
     
-    public Color UnlockUedWordsTextColor
+    public Color UnlockedWordsTextColor
     {
         get => unlockUedWordsTextColor;
         set => Set(ref unlockUedWordsTextColor, value);
@@ -380,7 +380,7 @@ public class KanjiQAViewViewModel : ViewModel
 
         MainThread.BeginInvokeOnMainThread(async () =>
         {
-            UnloackedWordRowDatas.AddRange(tempRowDatas);
+            UnlockedWordRowDatas.AddRange(tempRowDatas);
             IsWordsViewVisible = true;
         });
     });

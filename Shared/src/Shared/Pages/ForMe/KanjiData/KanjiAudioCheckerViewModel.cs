@@ -49,7 +49,7 @@ namespace Shared.Pages.ForMe.KanjiData
                     {
                         bool needed = maleNeeded || femaleNeeded;
                         rowsToAdd.Add(new AudioCheckRowData(this, o, needed));
-                        Console.WriteLine($"AudadsfioGetter.GetAudio(\"{o.K.Replace(".", "")}\", \"/Users/devuser/Desktop/{o.AUDIOFILE}_M.mp3\", \"/Users/devuser/Desktop/{o.AUDIOFILE}_F.mp3\");");
+                        Console.WriteLine($"AudioGetter.GetAudio(\"{o.K.Replace(".", "")}\", \"/Users/devuser/Desktop/{o.AUDIOFILE}_M.mp3\", \"/Users/devuser/Desktop/{o.AUDIOFILE}_F.mp3\");");
                     }
                     outCount++;
                 }
