@@ -242,7 +242,7 @@ namespace Shared
             int maxTimeout = 1000;
             int timeoutCount = 0;
 
-            var InterstitialId = AdmobHelper.GetIntersitialAdUnitId();
+            var InterstitialId = AdmobHelper.GetInterstitialAdUnitId();
             CrossMauiMTAdmob.Current.LoadInterstitial(InterstitialId); //Start Loading
 
             while (timeoutCount < maxTimeout && !CrossMauiMTAdmob.Current.IsInterstitialLoaded())

@@ -83,7 +83,7 @@ namespace Shared.Controls
         }
         public int HardcodedFontSize { get; set; } = -1;
 
-        public static readonly BindableProperty NonFuriganaFontSizeMaxPercentSizeProperty = BindableProperty.Create(nameof(NonFuriganaFontSizeMaxPercent), typeof(double), typeof(FuriganaLabel), 0.9, propertyChanged: NonFuriganaFontSizeMaxPercentPropertyChanged);
+        public static readonly BindableProperty NonFuriganaFontSizeMaxPercentProperty = BindableProperty.Create(nameof(NonFuriganaFontSizeMaxPercent), typeof(double), typeof(FuriganaLabel), 0.9, propertyChanged: NonFuriganaFontSizeMaxPercentPropertyChanged);
         private static void NonFuriganaFontSizeMaxPercentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var fLabel = ((FuriganaLabel)bindable);

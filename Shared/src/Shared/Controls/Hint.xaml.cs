@@ -490,14 +490,14 @@ namespace Shared.Controls
                                     // Picture
                                     Image image = new Image { Source = ImageSource.FromFile(path) };
                                     double maxImageHeight = height * 0.8;
-                                    double maxImageWdth = widthOfBackground * 0.9;
+                                    double maxImageWidth = widthOfBackground * 0.9;
 
                                     image.MaximumHeightRequest = maxImageHeight;
                                     image.MinimumHeightRequest = maxImageHeight;
                                     image.HeightRequest = maxImageHeight;
-                                    image.MaximumWidthRequest = maxImageWdth;
-                                    image.MinimumWidthRequest = maxImageWdth;
-                                    image.WidthRequest = maxImageWdth;
+                                    image.MaximumWidthRequest = maxImageWidth;
+                                    image.MinimumWidthRequest = maxImageWidth;
+                                    image.WidthRequest = maxImageWidth;
 
                                     grid1.Add (backgroundView);
                                     grid1.Add (image);

@@ -15,7 +15,7 @@ public partial class MyButton : ContentView
     Label label;
     Border topButton;
 
-    bool allreadyInitialized = false;
+    bool alreadyInitialized = false;
 
     public static readonly BindableProperty CornerRadiusProperty =
         BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(MyButton), null, BindingMode.TwoWay);
@@ -101,11 +101,11 @@ public partial class MyButton : ContentView
 
         if (width is > 0 && height is > 0)
         {
-            if (!allreadyInitialized || this.width != width || this.height != height)
+            if (!alreadyInitialized || this.width != width || this.height != height)
             {
                 this.width = width;
                 this.height = height;
-                allreadyInitialized = true;
+                alreadyInitialized = true;
                 Initialize();
             }
         }

@@ -4,7 +4,7 @@ namespace Shared.Helpers;
 
 public static class AdmobHelper
 {
-    public static string GetIntersitialAdUnitId()
+    public static string GetInterstitialAdUnitId()
     {
         if (Global.IsIOS && Global.IsDebug) return "ca-app-pub-3940256099942544/4411468910";
         else if (Global.IsAndroid && Global.IsDebug) return "ca-app-pub-3940256099942544/1033173712";

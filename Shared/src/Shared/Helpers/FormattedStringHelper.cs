@@ -39,7 +39,7 @@ namespace Shared.Helpers
                 else if (firstMarkerIndex > -1)
                 {
                     //color marker found
-                    var firtString = data.Substring(0, firstMarkerIndex);
+                    var firstString = data.Substring(0, firstMarkerIndex);
                     var firstMarkerChar = data.Substring(firstMarkerIndex, 1);
                     var lastMarkerIndex = data.IndexOf(GetEndChar(firstMarkerChar), firstMarkerIndex + 1, StringComparison.Ordinal);
                     if (lastMarkerIndex == -1) lastMarkerIndex = data.Length;
@@ -48,7 +48,7 @@ namespace Shared.Helpers
 
                     var span1 = new Microsoft.Maui.Controls.Span();
                     span1.TextColor = color;
-                    span1.Text = firtString;
+                    span1.Text = firstString;
                     span1.FontSize = fontSize;
                     span1.FontFamily = fontName;
 

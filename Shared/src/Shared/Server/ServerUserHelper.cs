@@ -39,7 +39,7 @@ namespace Shared.Server
                 {
                     uniqueIDHelper.ReceivedEvent += async (s, e) =>
                     {
-                        await UniqueIDRecieved(s, e).ConfigureAwait(false);
+                        await UniqueIDReceived(s, e).ConfigureAwait(false);
                     };
                     uniqueIDHelper.RequestiOS();
                 }
@@ -60,7 +60,7 @@ namespace Shared.Server
             await ServerHelper.RemoveUser();
         }
 
-        async Task UniqueIDRecieved(object sender, UniqueIDReceivedEventArgs args)
+        async Task UniqueIDReceived(object sender, UniqueIDReceivedEventArgs args)
         {
             if (args.UniqueID != null)
             {

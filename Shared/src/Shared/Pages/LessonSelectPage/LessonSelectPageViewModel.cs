@@ -224,7 +224,7 @@ public class LessonSelectPageViewModel : ViewModel
         lessonRowData.Locked = false;
         var anyNeedsLearned = false;
 
-        if (Global.MonetizationStrat == MonetizationStrat.Paywall && lessonRowData.g.sortOrder >= FirstLockedLessonfForLevel(lessonRowData.g.l))
+        if (Global.MonetizationStrat == MonetizationStrat.Paywall && lessonRowData.g.sortOrder >= FirstLockedLessonForLevel(lessonRowData.g.l))
         {
             if (Global.IsKorean)
             {
@@ -378,7 +378,7 @@ public class LessonSelectPageViewModel : ViewModel
         });
     }
 
-    private int FirstLockedLessonfForLevel(int lvl)
+    private int FirstLockedLessonForLevel(int lvl)
     {
         return 3;
     }

@@ -408,9 +408,9 @@ namespace Shared.Pages.AppSpecific.Kanji
             InfoText = CreateLineInfo(currentStroke);
         }
 
-        private Cord FindCordForConstraint(string contraintString)
+        private Cord FindCordForConstraint(string constraintString)
         {
-            var cordString = contraintString.Substring(0, contraintString.Length - 1);
+            var cordString = constraintString.Substring(0, constraintString.Length - 1);
             if (cordString.EndsWith("-"))
             {
                 cordString = cordString.Substring(0, cordString.Length - 1);

@@ -334,7 +334,7 @@ namespace Shared.Pages.Quizzes.QuizViews
             {
                 Global.Vibrate();
                 answeredCorrectly = false;
-                MakeBottonHalfVisible(buttonNum);
+                MakeButtonHalfVisible(buttonNum);
             }
         }
 

@@ -72,7 +72,7 @@ namespace Shared.Pages.Quizzes.QuizViews
             }
         }
 
-        protected void MakeBottonHalfVisible(int buttonNum)
+        protected void MakeButtonHalfVisible(int buttonNum)
         {
             switch (buttonNum)
             {

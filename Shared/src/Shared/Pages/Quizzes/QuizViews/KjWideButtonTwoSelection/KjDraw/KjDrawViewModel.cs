@@ -275,7 +275,7 @@ namespace Shared.Pages.Quizzes.QuizViews
             {
                 Global.Vibrate();
                 firstQuestionAnsweredCorrectly = false;
-                MakeBottonHalfVisible(buttonNum);
+                MakeButtonHalfVisible(buttonNum);
             }
         }
 
