@@ -253,7 +253,7 @@ namespace Shared.Controls
                     {
                         furiganaOffset = (kanjiWidth - furiganaFontSize * o.K.Length) / 2;
                     }
-                    var furiTopPadding = FontSizeHelper.FuriganaLabelFuriganaTextTopPadding(KanjiFontName, (float)furiganaFontSize);
+                    var furiTopPadding = FontSizeHelper.FuriganaLabelFuriganaTextTopPadding(KanjiFontName, furiganaFontSize);
                     DrawLabel(o.K, furiganaOffset + currentX, furiganaY, kanjiWidth, heightForFurigana, furiTopPadding, furiganaFontSize, this.FuriganaColor, TextAlignment.Center, Colors.Transparent);
 
                     currentX += kanjiWidth;

@@ -676,7 +676,7 @@ namespace Shared.Controls
             descriptionLabel.FormattedText = FormattedStringHelper.GetFormattedString (putData, englishFont, fontSize, Microsoft.Maui.Graphics.Color.FromRgb (20, 20, 20));
             descriptionLabel.VerticalTextAlignment = TextAlignment.Start;
             descriptionLabel.HorizontalTextAlignment = TextAlignment.Start;
-            descriptionLabel.HeightRequest = (double)heightNeededForText * 1.5;
+            descriptionLabel.HeightRequest = heightNeededForText * 1.5;
             descriptionLabel.VerticalOptions = LayoutOptions.Start;
             ScrollView sv = new ScrollView ();
             sv.VerticalOptions = LayoutOptions.FillAndExpand;
@@ -837,7 +837,6 @@ namespace Shared.Controls
 			string fontType = GetParamFromExampleLine ("f", data);
 			string justified = GetParamFromExampleLine ("j", data);
             string imageName = GetParamFromExampleLine ("i", data);
-			string colorOrig = GetParamFromExampleLine ("$vc", data);
 
 			Microsoft.Maui.Graphics.Color defColor = Microsoft.Maui.Graphics.Color.FromRgb (120, 120, 120);
 

@@ -459,7 +459,7 @@ public partial class MultiPickerView : ContentView
             
             var animationList = new List<Task<bool>>();
             animationList.Add( b.FadeTo(opacity, ButtonMoveMilliseconds) );
-            animationList.Add( b.ScaleTo((double)correctButtonSize / (double)b.Width, ButtonMoveMilliseconds));
+            animationList.Add( b.ScaleTo(correctButtonSize / b.Width, ButtonMoveMilliseconds));
             animationList.Add( b.TranslateTo(xDiff - newWidthIncrease, yDiff - newWidthIncrease, ButtonMoveMilliseconds));
 				
             await Task.WhenAny( animationList ).ConfigureAwait(false);
@@ -468,12 +468,12 @@ public partial class MultiPickerView : ContentView
 
     double GetNextCorrectHorizontalLocation()
     {
-        var width = CorrectString.Length * correctButtonSize + (CorrectString.Length - 1) * 6;
+        var width = CorrectString.Length * correctButtonSize + (CorrectString.Length - 1) * PixelsBetweenCorrectAnswers;
         var left = (Width - width) / 2;
         if (correctStringIndex == 0)
             return left;
 
-        return left + (correctStringIndex * (correctButtonSize + 6));
+        return left + (correctStringIndex * (correctButtonSize + PixelsBetweenCorrectAnswers));
     }
 
     string randomizeString(string inString)

@@ -126,7 +126,6 @@ public partial class SegmentedControl : ContentView
         var rect = new Rect(x, y, selectionBackgroundWidth, selectionBackgroundHeight);
         AbsoluteLayout.SetLayoutBounds(newButton, rect);
         LabelAbsoluteLayoutView.Children.Add(newButton);
-        index++;
     }
     private void SetButtonTextColors(int selectedIndex)
     {

@@ -338,7 +338,7 @@ namespace Shared.Model
                     //If we pick the same prog as last time, choose a different prog than that one if possible
                     //the reason is to prevent schweinen rounds, where the same prog is asked 25 times in a row.
 
-                    List<Prog> lastProgProgList = originalProgList.Where(o => o.id != recentlyAskedProgStack[0].id).ToList(); ;
+                    List<Prog> lastProgProgList = originalProgList.Where(o => o.id != recentlyAskedProgStack[0].id).ToList();
 
                     if(lastProgProgList.Any())
                     {

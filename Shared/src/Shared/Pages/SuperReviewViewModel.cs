@@ -56,7 +56,7 @@ namespace Shared.Pages
                 return;
             }
 
-            var word = await DB.GetWord((int)prog.id).ConfigureAwait(false);
+            var word = await DB.GetWord(prog.id).ConfigureAwait(false);
             if (word != null)
             {
                 var quizView = new SRSQuizView(this, word, prog);

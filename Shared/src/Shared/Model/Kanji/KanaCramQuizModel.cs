@@ -180,10 +180,6 @@ namespace Shared.Model
             }
             catch (Exception)
             {
-                Task.Run(async () =>
-				{
-                    _ = Global.IsIOS;
-                });
             }
 
             return newIndex;

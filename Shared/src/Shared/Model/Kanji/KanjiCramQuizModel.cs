@@ -166,10 +166,6 @@ namespace Shared.Model
             }
             catch (Exception)
             {
-                Task.Run(async () =>
-				{
-                    _ = Global.IsIOS;
-                });
             }
 
             return newIndex;

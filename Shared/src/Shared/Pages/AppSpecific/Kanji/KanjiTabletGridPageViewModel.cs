@@ -418,7 +418,6 @@ namespace Shared.Pages.AppSpecific.Kanji
                             for (var k = 0; k < charArray.Count(); k++)
                             {
                                 var kjChar = charArray[k];
-                                _ = kjChar;
                                 if (!kjList.Contains(kjChar) && Helpers.KanaHelper.IsKana(kjChar) == false)
                                 {
                                     if (currentList.Count == 8)
