@@ -18,7 +18,7 @@ using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
-    // The ForMe tools, part one: the ForMe and utility bars, Load, the super review, the hands-free
+    // The ForMe tools: the ForMe and utility bars, Load, the super review, the hands-free
     // review and the comments list, driven as the text screen drives them from the ForMe app's level screen, with the
     // server stand-in started in this process and its data put in first. The course comes from the server through
     // Load; the review state of its items (what is due) is set in the database as input.

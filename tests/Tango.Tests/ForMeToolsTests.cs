@@ -25,7 +25,7 @@ using static Tango.Tests.TangoApp;
 
 namespace Tango.Tests
 {
-    // The ForMe tools, part two: the cord editor, the auto parser, the Kanji data tools, the J-Parser
+    // More ForMe tools: the cord editor, the auto parser, the Kanji data tools, the J-Parser
     // pages and the pages nothing opens, driven as the text screen drives them, with the server stand-in started in
     // this process and its data put in first. The Kanji tools run in the Kanji app (the ForMe app has no words), with
     // admin mode on (it shows the details page's QA and Rels buttons).
@@ -246,7 +246,7 @@ namespace Tango.Tests
             Assert.Equal(new[] { "を" }, parser.UnknownWords);
         }
 
-        // The pages nothing in the first commit opens: each builds, binds and renders when pushed as a host would.
+        // The pages nothing in the app opens: each builds, binds and renders when pushed as a host would.
 
         [Fact]
         public void DashboardTabletOpensWithItsDeviceButtonsBound()
