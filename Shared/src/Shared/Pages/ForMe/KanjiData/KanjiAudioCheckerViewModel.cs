@@ -126,8 +126,8 @@ namespace Shared.Pages.ForMe.KanjiData
         private void UpdateGoodNeedQAValue(bool good, string qaType, string data2, string data3)
         {
             string outData = good ? "good" : "need";
-            _ = Task.Run(() => ServerHelper
-                .AddOrUpdateWordQA(new KanjiFixer_WordQA() { Word = W.J, QAType = qaType, Data1 = outData, Data2 = data2, Data3 = data3 }));
+            _ = ServerHelper
+                .AddOrUpdateWordQA(new KanjiFixer_WordQA() { Word = W.J, QAType = qaType, Data1 = outData, Data2 = data2, Data3 = data3 });
         }
 
         private string Get5CharID()
