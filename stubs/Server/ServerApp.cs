@@ -77,7 +77,11 @@ namespace TangoServer
             });
 
             // The author's ForMe data.
-            app.MapGet("/kanjifixer/kanji", (string kj, ServerStore store) => store.GetOrAddKanji(kj));
+            app.MapGet("/kanjifixer/kanji", (string kj, ServerStore store) =>
+            {
+                var kanji = store.GetKanji(kj);
+                return kanji == null ? Results.NotFound() : Results.Ok(kanji);
+            });
             app.MapPut("/kanjifixer/kanji", (KanjiFixer_Kanji kanji, ServerStore store) =>
             {
                 if (string.IsNullOrEmpty(kanji?.Kj))

@@ -173,18 +173,13 @@ namespace TangoServer
         #region KanjiFixer
 
         /**
-         * The backend knows every kanji it is asked about: a kanji seen for the first time starts with empty data.
+         * A kanji has a record only once one has been sent for it.
          * */
-        public KanjiFixer_Kanji GetOrAddKanji(string kj)
+        public KanjiFixer_Kanji GetKanji(string kj)
         {
             lock (gate)
             {
-                if (!kanjis.TryGetValue(kj, out var kanji))
-                {
-                    kanji = new KanjiFixer_Kanji { Kj = kj };
-                    kanjis[kj] = kanji;
-                }
-                return kanji;
+                return kanjis.TryGetValue(kj, out var kanji) ? kanji : null;
             }
         }
 

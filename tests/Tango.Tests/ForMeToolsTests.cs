@@ -109,6 +109,7 @@ namespace Tango.Tests
         [Fact]
         public void KanjiRelFixerEditsAStrokesRelationsAndSendsThemToTheServerAndTheWord()
         {
+            // 木 has no record on the server yet: Send makes it.
             var app = OpenTreeDetails();
             app.Tap("button \"Rels\"");
             app.WaitFor(s => s.Contains("label \"S1: \\n\\nE1: S1e \""));

@@ -140,7 +140,7 @@ namespace Shared.Pages.AppSpecific.Kanji
             var relsOutputString = MakeRelsOutputString();
             Console.WriteLine(relsOutputString);
             
-            KanjiFixer_Kanji kanjiFixerKanji = await ServerHelper.GetKanjiFixer_Kanji(EntryChar).ConfigureAwait(false);
+            KanjiFixer_Kanji kanjiFixerKanji = await ServerHelper.GetKanjiFixer_Kanji(EntryChar).ConfigureAwait(false) ?? new KanjiFixer_Kanji { Kj = EntryChar };
             kanjiFixerKanji.Rels = relsOutputString;
             var didSucceed = await ServerHelper.UpdateKanjiFixer_Kanji(kanjiFixerKanji).ConfigureAwait(false);
             if (didSucceed)
